@@ -1,0 +1,60 @@
+using System.Collections;
+using UnityEngine;
+
+namespace Gameplay.Animation
+{
+    /// <summary>
+    /// Scales and moves between two local positions in 0.5 s through Utils.SubAnimation.
+    /// </summary>
+    public class ScaleAnimation : MonoBehaviour
+    {
+        public Vector2 StartPosition;
+        public Vector2 EndPosition;
+
+        private float _time = 0;
+
+        /// <summary>
+        /// Calling Execute while a run is active resets the shared _time under both coroutines.
+        /// </summary>
+        public void Execute(bool isScaleIn = true)
+        {
+            _time = 0;
+            if (isScaleIn)
+            {
+                StartCoroutine(ScaleAndTransfer());
+                return;
+            }
+            
+            StartCoroutine(ScaleAndTransferReversed());
+        }
+
+        private IEnumerator ScaleAndTransferReversed()
+        {
+            while (_time <= 1f)
+            {
+                Utils.SubAnimation(gameObject, StartPosition, EndPosition, _time);
+
+                _time += Time.deltaTime * 2;
+                yield return null;
+            }
+            
+            // Snaps to the hidden end state, since the last step may stop short of time 1.
+            gameObject.transform.localPosition = StartPosition;
+            gameObject.transform.localScale = Vector3.zero;
+        }
+
+        private IEnumerator ScaleAndTransfer()
+        {
+            while (_time <= 1f)
+            {
+                Utils.SubAnimation(this.gameObject, StartPosition, EndPosition, _time, isScaleIn: false);
+
+                _time += Time.deltaTime * 2;
+                yield return null;
+            }
+            
+            gameObject.transform.localPosition = EndPosition;
+            gameObject.transform.localScale = Vector3.one;
+        }
+    }
+}
