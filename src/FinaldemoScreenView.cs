@@ -4,11 +4,11 @@ using UnityEngine.UI;
 public class FinalDemoScreenView : MonoBehaviour
 {
     /// <summary>
-    /// press chooses between the press sound and the plain button sound.
+    /// press chooses between the press sound and the highlight sound.
     /// </summary>
     public void PlayUIButtonSound(bool press)
     {
-        GameManager.PlayUISound(press ? UISound.ButtonPress : UISound.Button);
+        GameManager.PlayUISound(press ? UISound.ButtonPress : UISound.ButtonHighlight);
     }
 
     public void Quit()

@@ -277,7 +277,7 @@ public class MainMenu : MonoBehaviour
 
     public void PlayUIButtonSound( bool press )
     {
-        GameManager.PlayUISound(press ? UISound.MouseClick2 : UISound.MouseClick1 );
+        GameManager.PlayUISound(press ? UISound.ButtonPress : UISound.ButtonHighlight );
     }
 
     public void ConfirmDataDamage()
@@ -346,9 +346,9 @@ public class MainMenu : MonoBehaviour
     void CheckPlayersAmount()
     {
         createNewPlayerButton.interactable = _playerList.Count < PlayerSlots;
-        createNewPlayerButton.GetComponent<EventTrigger>().enabled = _playerList.Count < PlayerSlots;
+        createNewPlayerButton.GetComponent<UnityEngine.EventSystems.EventTrigger>().enabled = _playerList.Count < PlayerSlots;
         openChangePlayerPanelButton.interactable = _playerList.Count < PlayerSlots;
-        openChangePlayerPanelButton.GetComponent<EventTrigger>().enabled = _playerList.Count < PlayerSlots;
+        openChangePlayerPanelButton.GetComponent<UnityEngine.EventSystems.EventTrigger>().enabled = _playerList.Count < PlayerSlots;
     }
 
     public void AddToWishList()

@@ -34,7 +34,7 @@ public class PuzzleClick : Savable
 
 		if (Type.Equals(ClickableType.Hint))
 		{
-			_fadeDuration = GetComponent<Gameplay.Animation.Fade.Fade>().Duration;
+			_fadeDuration = GetComponent<Gameplay.Animation.Fade.FadeTo>().FadeDuration;
 			_collider = GetComponent<BoxCollider2D>();
 		}
 	}

@@ -207,4 +207,5 @@ public enum UISound
     HintIsNotComplete,
     SkipIsNotComplete,
     BookClose,
+    InventoryButtonClose,
 }

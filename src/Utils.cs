@@ -403,7 +403,7 @@ public static class Utils
         {
             // Turns the item object and its collect-text object on or off together. The text is a
             // separate object, so it needs its own SetActive call.
-            case ActivationType.Active:
+            case ActivationType.Inventory:
                 item.SetActive(isActive);
                 item.GetComponent<Item>().CollectItemText.SetActive(isActive);
                 break;

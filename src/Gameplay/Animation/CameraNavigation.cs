@@ -1,5 +1,4 @@
 using Gameplay.Inventory;
-using UnityAnimator;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;

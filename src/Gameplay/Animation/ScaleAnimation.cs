@@ -47,7 +47,7 @@ namespace Gameplay.Animation
         {
             while (_time <= 1f)
             {
-                Utils.SubAnimation(this.gameObject, StartPosition, EndPosition, _time, isScaleIn: false);
+                Utils.SubAnimation(this.gameObject, StartPosition, EndPosition, _time, isReverseAnim: false);
 
                 _time += Time.deltaTime * 2;
                 yield return null;

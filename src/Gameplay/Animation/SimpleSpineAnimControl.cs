@@ -1,5 +1,4 @@
 using System;
-using UnityAnimator;
 using UnityEngine;
 using UnityEngine.Events;
 using Spine;

@@ -41,7 +41,7 @@ namespace Gameplay.Button
             }
 
             StartCoroutine(WaitAndEnable(DiasabledTime));
-            GameManager.PlayUISound(overrideOnClickUISound != 0 ? overrideOnClickUISound : UISound.Button);
+            GameManager.PlayUISound(overrideOnClickUISound != 0 ? overrideOnClickUISound : UISound.ButtonHighlight);
         }
 
         public void SetBool(bool flag)

@@ -6,7 +6,7 @@
  * next localized line. After the last line it fades the overlay back in, and 0.5 s later it
  * unblocks input, disables itself and the camera, and invokes onCompleteEvent.
  */
-using Gameplay.GameSettings.Localization;
+using GameSettings.Localization;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

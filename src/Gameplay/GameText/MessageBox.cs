@@ -3,7 +3,7 @@
  */
 using UnityEngine;
 
-using Gameplay.GameSettings.Localization;
+using GameSettings.Localization;
 
 namespace Gameplay.GameText
 {

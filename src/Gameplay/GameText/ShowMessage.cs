@@ -10,7 +10,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-using Gameplay.GameSettings.Localization;
+using GameSettings.Localization;
 using Gameplay.Logic;
 
 namespace Gameplay.GameText
@@ -210,7 +210,7 @@ namespace Gameplay.GameText
 
         public void PlayUIButtonSound(bool press)
         {
-            GameManager.PlayUISound(press ? UISound.Button : UISound.ButtonPress);
+            GameManager.PlayUISound(press ? UISound.ButtonHighlight : UISound.ButtonPress);
         }
 
         public void UnlockAchievement(int index)

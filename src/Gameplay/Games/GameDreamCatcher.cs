@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
-using Utils = Gameplay.Games.Util.Utils;
 
 namespace Gameplay.Games
 {

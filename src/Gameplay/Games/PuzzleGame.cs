@@ -37,8 +37,8 @@ namespace Gameplay.Games
         public Image startPic;
         public Image finalPic;
 
-        public Button toLeftButton;
-        public Button toRightButton;
+        public UnityEngine.UI.Button toLeftButton;
+        public UnityEngine.UI.Button toRightButton;
         
         public CanvasGroup panel;
         public CanvasGroup puzzlePanel;

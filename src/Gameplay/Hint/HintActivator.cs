@@ -121,7 +121,7 @@ namespace Gameplay.Hint
             }
             _previousRandomList[locationNo - 1] = rand;
             
-            hints[rand].GetComponent<Fade>().Fading(false);
+            hints[rand].GetComponent<FadeTo>().FadeFromToExecute();
             hints[rand].GetComponentInChildren<FadeLoop>(true).gameObject.SetActive(true);
             hints[rand].GetComponent<PuzzleClick>().EnableCollider();
         }
@@ -140,7 +140,7 @@ namespace Gameplay.Hint
             {
                 foreach (var e in hintLists.HintsToCollect)
                 {
-                    e.GetComponent<Fade>().ForceInvisible();
+                    e.GetComponent<FadeTo>().ForceInvisible();
                     e.GetComponentInChildren<FadeLoop>(true).gameObject.SetActive(false);
                     e.GetComponent<BoxCollider2D>().enabled = false;
                 }
@@ -151,7 +151,7 @@ namespace Gameplay.Hint
         {
             HintLists[Utils.LocationNo - 1].HintsToCollect.ToList().ForEach(hint =>
             {
-                hint.GetComponent<Fade>().ForceInvisible();
+                hint.GetComponent<FadeTo>().ForceInvisible();
                 hint.GetComponentInChildren<FadeLoop>(true).gameObject.SetActive(false);
                 hint.GetComponent<BoxCollider2D>().enabled = false;
             });

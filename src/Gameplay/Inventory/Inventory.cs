@@ -1,4 +1,4 @@
-using Gameplay.Data;
+using Data;
 using Gameplay.GameText;
 using Gameplay.Games;
 using Gameplay.UI;

@@ -13,7 +13,7 @@ namespace Gameplay.Logic
         /// </summary>
         private void Start()
         {
-            if (type == InvokeType.ByLocationNo)
+            if (type == InvokeType.AnnaPosition)
             {
                 var index = Utils.LocationNo - 1;
                 // A LocationNo of 0 or less gives a negative index, which this check does not

@@ -34,8 +34,8 @@ namespace Gameplay.Logic
 
         public void DirectFire()
         {
-            // NONE is never written.
-            if (Key == SaveKey.NONE)
+            // Null is never written.
+            if (Key == SaveKey.Null)
             {
                 return;
             }

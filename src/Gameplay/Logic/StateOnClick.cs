@@ -62,7 +62,7 @@ namespace Gameplay.Logic
             {
                 return;
             }
-            if (StateKey != SaveKey.NONE)
+            if (StateKey != SaveKey.Null)
             {
                 Utils.SetBool(StateKey.ToString(), true);
             }

@@ -6,7 +6,7 @@ namespace Gameplay.UI
 {
     public class AuthorsView : MonoBehaviour
     {
-        [SerializeField] private Animation contentAnimation;
+        [SerializeField] private UnityEngine.Animation contentAnimation;
         [SerializeField] private State closeView;
 
         public void Show()

@@ -9,8 +9,8 @@ namespace Gameplay.UI
         public Sprite[] storyPicList;
         public IllustrationItem[] illustrationItemList;
         public Image storyPic;
-        public Button toLeftButton;
-        public Button toRightButton;
+        public UnityEngine.UI.Button toLeftButton;
+        public UnityEngine.UI.Button toRightButton;
         public CanvasGroup panel;
         public CanvasGroup storyLockedPanel;
         public CanvasGroup puzzleBackground;

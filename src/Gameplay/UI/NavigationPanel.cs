@@ -33,7 +33,7 @@ namespace Gameplay.UI
             if (activateArrows)
             {
                 GameObject lArrow = Instantiate(leftArrow, content.transform);
-                lArrow.GetComponent<Button>()?.onClick.AddListener(SelectLeftArrow);
+                lArrow.GetComponent<UnityEngine.UI.Button>()?.onClick.AddListener(SelectLeftArrow);
             }
                 
             for (int i = 0; i < number; i++)
@@ -48,7 +48,7 @@ namespace Gameplay.UI
             if (activateArrows)
             {
                 GameObject rArrow = Instantiate(rightArrow, content.transform);
-                rArrow.GetComponent<Button>()?.onClick.AddListener(SelectRightArrow);
+                rArrow.GetComponent<UnityEngine.UI.Button>()?.onClick.AddListener(SelectRightArrow);
             }
                 
             items[0].Select();

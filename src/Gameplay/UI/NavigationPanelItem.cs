@@ -6,7 +6,7 @@ namespace Gameplay.UI
     public class NavigationPanelItem : MonoBehaviour
     {
         public int id;
-        public Button button;
+        public UnityEngine.UI.Button button;
 
         [SerializeField] private Image image;
         [SerializeField] private Sprite normalSprite;

@@ -7,7 +7,7 @@ namespace Gameplay.Games.Util
         private GamePath _game;
         private ushort       _i;
         private ushort       _j;
-        public  Animation activeAnim;
+        public  UnityEngine.Animation activeAnim;
 
         /// <summary>
         /// Must be called before Selected, because _game is used without a null check.

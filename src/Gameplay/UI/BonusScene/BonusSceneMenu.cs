@@ -13,17 +13,17 @@ namespace Gameplay.UI.BonusScene
     {
         [SerializeField] private CanvasGroup bonusSceneMainMenu;
 
-        [SerializeField] private Button playButton;
+        [SerializeField] private UnityEngine.UI.Button playButton;
         [SerializeField] private Text playButtonText;
         [SerializeField] private GameObject playButtonTooltip;
         [SerializeField] private Image lockClosed;
         [SerializeField] private Image lockOpen; 
         
-        [SerializeField] private Button quitButton;
+        [SerializeField] private UnityEngine.UI.Button quitButton;
 
         [SerializeField] private List<SkeletonAnimation> mainAnimations;
 
-        private Button currentCloseButton;
+        private UnityEngine.UI.Button currentCloseButton;
         private bool closeButtonBlocker;
 
         private void Start()
@@ -85,13 +85,13 @@ namespace Gameplay.UI.BonusScene
 
         public void PlayUIButtonSound(bool press)
         {
-            GameManager.PlayUISound(press ? UISound.OKClicked : UISound.ButtonHovered);
+            GameManager.PlayUISound(press ? UISound.ButtonPress : UISound.ButtonHighlight);
         }
 
         /// <summary>
         /// Escape now presses this button until another one is set.
         /// </summary>
-        public void SetCloseButton(Button button)
+        public void SetCloseButton(UnityEngine.UI.Button button)
         {
             currentCloseButton = button;
             BlockCloseButton();

@@ -21,15 +21,15 @@ namespace Gameplay.UI.BonusScene
         
         [SerializeField] private NavigationPanel navigationPanel;
         [SerializeField] private CanvasGroup gamesMenu;
-        [SerializeField] private Button closeButton;
-        [SerializeField] private Button resetButton;
+        [SerializeField] private UnityEngine.UI.Button closeButton;
+        [SerializeField] private UnityEngine.UI.Button resetButton;
         [SerializeField] private MiniGameData[] miniGames;
         [SerializeField] private MiniGameMenuItem miniGameMenuItemPrefab;
         [SerializeField] private GameObject content;
 
         [SerializeField] private GameObject frame;
         [SerializeField] private Text description;
-        [SerializeField] private Button closeGameMenuButton;
+        [SerializeField] private UnityEngine.UI.Button closeGameMenuButton;
         [SerializeField] private BonusSceneMenu bonusSceneMenu;
 
         private List<MiniGameMenuItem> items = new List<MiniGameMenuItem>();

@@ -8,7 +8,7 @@ namespace Gameplay.UI.BonusScene
     /// </summary>
     public class MiniGameMenuItem : MonoBehaviour
     {
-        public Button button;
+        public UnityEngine.UI.Button button;
         [SerializeField] private Image image;
         [SerializeField] private GameSettings.Localization.SetText setText;
 

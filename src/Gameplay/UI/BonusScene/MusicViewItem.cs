@@ -8,8 +8,8 @@ namespace Gameplay.UI.BonusScene
     /// </summary>
     public class MusicViewItem : MonoBehaviour
     {
-        public Button playButton;
-        public Button downloadButton;
+        public UnityEngine.UI.Button playButton;
+        public UnityEngine.UI.Button downloadButton;
         [SerializeField] private GameSettings.Localization.SetText setTitleText;
         
         [SerializeField] private Image image;

@@ -10,8 +10,8 @@ namespace Gameplay.UI.BonusScene
     {
         [SerializeField]
         private Image previewImage;
-        public Button button1;
-        public Button button2;
+        public UnityEngine.UI.Button button1;
+        public UnityEngine.UI.Button button2;
 
         public void Init(Sprite sprite)
         {
