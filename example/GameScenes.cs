@@ -85,8 +85,13 @@ namespace Example
         public static CanvasGroup Panel(string name, Component parent, bool shown = false)
         {
             var group = Make<CanvasGroup>(name, parent);
-            group.alpha = shown ? 1 : 0;
-            group.blocksRaycasts = shown;
+            return shown ? group : Hidden(group);
+        }
+
+        private static CanvasGroup Hidden(CanvasGroup group)
+        {
+            group.alpha = 0;
+            group.blocksRaycasts = false;
             return group;
         }
 
@@ -200,10 +205,10 @@ namespace Example
             inventory.lockingZone.transform.SetParent(gm.transform);
             inventory.lockingZone.SetActive(false);
             inventory.ItemLabel = Make<ItemLabel>("ItemLabel", gm);
-            inventory.pauseView = Set(Make<PauseView>("PauseView", gm), "pauseView", null);
-            Set(inventory.pauseView, "pauseView", inventory.pauseView.gameObject.AddComponent<CanvasGroup>());
+            inventory.pauseView = Make<PauseView>("PauseView", gm);
+            Set(inventory.pauseView, "pauseView", Hidden(inventory.pauseView.gameObject.AddComponent<CanvasGroup>()));
             var options = Make<OptionsView>("OptionsView", gm);
-            Set(options, "optionsView", options.gameObject.AddComponent<CanvasGroup>());
+            Set(options, "optionsView", Hidden(options.gameObject.AddComponent<CanvasGroup>()));
             Set(options, "toMenuButton", Button("ToMenuButton", options, options.OnOk).gameObject);
             Set(options, "soundSlider", Make<Slider>("SoundSlider", options));
             Set(options, "musicSlider", Make<Slider>("MusicSlider", options));

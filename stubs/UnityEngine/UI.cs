@@ -199,10 +199,13 @@ namespace UnityEngine.UI
 
         public ButtonClickedEvent onClick = new ButtonClickedEvent();
 
-        /// <summary>Host: a click as the UI delivers it, ignored when the button can't be used.</summary>
+        /// <summary>
+        /// Host: a click as the UI delivers it, ignored when the button can't be used or a canvas group above
+        /// it blocks no raycasts or isn't interactable.
+        /// </summary>
         public void Click()
         {
-            if (IsActive() && interactable)
+            if (IsActive() && interactable && GetComponentsInParent<CanvasGroup>().All(g => g.blocksRaycasts && g.interactable))
             {
                 onClick.Invoke();
             }
