@@ -24,9 +24,9 @@ namespace UnityEngine
         }
 
         /// <summary>The enabled camera tagged MainCamera.</summary>
-        public static Camera main => Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera"));
+        public static Camera main => Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera"));
 
-        internal static IEnumerable<Camera> AllByDepth => Object.FindObjectsOfType<Camera>().OrderByDescending(c => c.depth);
+        internal static IEnumerable<Camera> AllByDepth => Object.FindObjectsOfType<Camera>().Where(c => c.enabled).OrderByDescending(c => c.depth);
 
         public Vector3 ScreenToWorldPoint(Vector3 position)
         {
@@ -493,7 +493,7 @@ namespace UnityEngine
 
     public static class Physics2D
     {
-        internal static IEnumerable<Collider2D> ActiveColliders() => Object.FindObjectsOfType<Collider2D>();
+        internal static IEnumerable<Collider2D> ActiveColliders() => Object.FindObjectsOfType<Collider2D>().Where(c => c.enabled);
 
         /// <summary>The nearest collider (smallest z) under a world point, outside the Ignore Raycast layer.</summary>
         internal static Collider2D TopColliderAt(Vector2 point) =>
