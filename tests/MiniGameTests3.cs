@@ -5,6 +5,8 @@ using Gameplay.Animation;
 using Gameplay.Button;
 using Gameplay.Games;
 using Gameplay.Games.GameStones;
+using Gameplay.Games.GameZoomCode;
+using Gameplay.Games.GameZoomMap;
 using Gameplay.Logic;
 using UnityEngine;
 using UnityEngine.Events;
@@ -168,6 +170,101 @@ namespace Tests
                 Click(symbol);
             }
             Assert.True(Enumerable.Range(0, 4).All(Shown));
+            Assert.Equal(1, _wins);
+            Assert.True(Saved);
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
+        public void ZoomCodeStarsLitInOrderOpenTheChain()
+        {
+            Chapter();
+            var game = Game<GameZoomCode>();
+            game.winEvent.AddListener(game.StartWinAnim);
+            GameObject Part(string name, bool active)
+            {
+                var go = GameScenes.Make<Transform>(name, game).gameObject;
+                go.SetActive(active);
+                return go;
+            }
+            var stars = Enumerable.Range(1, 3).Select(id =>
+            {
+                var star = Clickable<Star>("Star" + id, id * 2 - 4, 2, game);
+                star.id = id;
+                star.arrow = Part("Arrow" + id, false);
+                star.mistakeImage = Part("Mistake" + id, false);
+                star.gameObject.AddComponent<ButtonEvent>().Event.AddListener(() => game.SelectedStar(star));
+                return star;
+            }).ToArray();
+            var moonOn = GameScenes.Make<SpriteRenderer>("MoonOn", game);
+            moonOn.color = Color.clear;
+            GameScenes.Set(game, "moonOff", Part("MoonOff", true));
+            GameScenes.Set(game, "moonOn", moonOn.gameObject);
+            GameScenes.Set(game, "chainClosed", Part("ChainClosed", true));
+            GameScenes.Set(game, "chainOpen", Part("ChainOpen", false));
+            GameScenes.Set(game, "stars", stars);
+            Open(game);
+
+            Click(stars[0]);
+            Click(stars[2]);
+            Assert.True(stars[2].mistakeImage.activeSelf);
+            Click(stars[1]);
+            Assert.False(stars[1].isSelected);
+            Host.Run(0.4f);
+            Assert.False(stars[0].isSelected || stars[2].mistakeImage.activeSelf);
+
+            foreach (var star in stars)
+            {
+                Click(star);
+            }
+            Assert.Equal(1, _wins);
+            Assert.False(stars[0].GetComponent<Collider2D>().enabled);
+            Host.Run(1.1f);
+            Assert.True(GameObject.Find("ChainOpen").activeSelf);
+            Assert.Equal(Color.white, moonOn.color);
+            Assert.True(Saved);
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
+        public void ZoomMapCirclesSwapIntoPlaceThenTurnUpright()
+        {
+            Chapter();
+            var game = Game<GameZoomMap>();
+            var circles = new[] { (1, 2, 45f), (2, 1, 0f) }.Select(c =>
+            {
+                var circle = Clickable<Circle>("Circle" + c.Item1, c.Item1 * 4 - 6, 0, game);
+                circle.transform.localRotation = Quaternion.Euler(0, 0, c.Item3);
+                circle.gameObject.AddComponent<SpriteRenderer>();
+                circle.spriteRendererLight = GameScenes.Make<SpriteRenderer>("Light", circle);
+                circle.spriteRendererDark = GameScenes.Make<SpriteRenderer>("Dark", circle);
+                circle.startPositionId = c.Item1;
+                circle.targetPositionId = c.Item2;
+                circle.gameObject.AddComponent<ButtonEvent>().Event.AddListener(() => game.SelectedCircle(circle));
+                return circle;
+            }).ToArray();
+            GameScenes.Set(game, "circles", circles);
+            Open(game);
+
+            Click(circles[0]);
+            Assert.Equal(1.2f, circles[0].transform.localScale.x, 3);
+            Click(circles[0]);
+            Assert.Equal(1f, circles[0].transform.localScale.x, 3);
+            Click(circles[0]);
+            Click(circles[1]);
+            Host.Run(1.1f);
+            Assert.Equal(new Vector3(2, 0, 0), circles[0].transform.localPosition);
+            Assert.True(circles[0].spriteRendererLight.enabled && circles[1].GetComponent<SpriteRenderer>().enabled);
+            Click(_reset);
+            Assert.Equal(new Vector3(-2, 0, 0), circles[0].transform.localPosition);
+            Assert.True(circles[0].spriteRendererDark.enabled);
+
+            Click(circles[1]);
+            Click(circles[0]);
+            Host.Run(1.1f);
+            Click(circles[0]);
+            Host.Run(1.1f);
+            Assert.Equal(0, circles[0].transform.localEulerAngles.z, 3);
             Assert.Equal(1, _wins);
             Assert.True(Saved);
             Assert.Empty(Host.Errors);
