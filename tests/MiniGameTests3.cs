@@ -4,10 +4,12 @@ using Example;
 using Gameplay.Animation;
 using Gameplay.Button;
 using Gameplay.Games;
+using Gameplay.Games.BookInteractive;
 using Gameplay.Games.GameStones;
 using Gameplay.Games.GameZoomCode;
 using Gameplay.Games.GameZoomMap;
 using Gameplay.Logic;
+using Spine.Unity;
 using UnityEngine;
 using UnityEngine.Events;
 using Xunit;
@@ -64,7 +66,7 @@ namespace Tests
             var go = GameScenes.Make<Transform>(name, parent);
             go.gameObject.AddComponent<BoxCollider2D>();
             go.localPosition = new Vector3(x, y, z);
-            return go.GetComponent<T>() ?? go.gameObject.AddComponent<T>();
+            return go.gameObject.AddComponent<T>();
         }
 
         /// <summary>A sprite button whose click the scene wires to a game's call.</summary>
@@ -73,6 +75,13 @@ namespace Tests
             var button = Clickable<ButtonEvent>(name, x, y, parent);
             button.Event.AddListener(onClick);
             return button;
+        }
+
+        private static UnityEvent Event(UnityAction call)
+        {
+            var e = new UnityEvent();
+            e.AddListener(call);
+            return e;
         }
 
         private static bool Saved => File.Exists(GameManager.SaveDataPath + "Tester.save");
@@ -267,6 +276,163 @@ namespace Tests
             Assert.Equal(0, circles[0].transform.localEulerAngles.z, 3);
             Assert.Equal(1, _wins);
             Assert.True(Saved);
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
+        public void AlchemyPetalsPaintedInTheColourRingComplete()
+        {
+            Chapter();
+            var game = Game<AlchemyInteractive>("completeEvent");
+            var liquid = (game.skeleton = GameScenes.Make<SkeletonAnimation>("Flask", game)).skeleton.AddSlot("Liquid");
+            game.petals = Enumerable.Range(0, 5).Select(i => GameScenes.Make<SpriteRenderer>("Petal" + i, game)).ToArray();
+            var purple = game.purpleColor = new Color(0.5f, 0, 0.5f, 1);
+            (game.redColor, game.greenColor, game.blueColor, game.yellowColor) = (Color.red, Color.green, Color.blue, new Color(1, 1, 0, 1));
+            game.gameObject.SetActive(true);
+            Host.Step();
+            void Paint(params System.Action[] adds)
+            {
+                foreach (var add in adds)
+                {
+                    add();
+                }
+                game.ApplyColor();
+                Host.Run(1.1f);
+            }
+
+            Paint(game.AddYellowColor, game.AddRedColor);
+            Assert.Equal(new Color(1, 0.5f, 0.5f, 1), game.petals[0].color);
+            Paint(game.AddRedColor);
+            foreach (var adds in new[] { new System.Action[] { game.AddBlueColor, game.AddYellowColor }, new System.Action[] { game.AddBlueColor, game.AddRedColor },
+                         new System.Action[] { game.AddBlueColor } })
+            {
+                game.RotatePetals();
+                Paint(adds);
+            }
+            Assert.Equal(0, _wins);
+            game.RotatePetals();
+            game.AddYellowColor();
+            Host.Run(0.7f);
+            Assert.Equal(game.yellowColor, liquid.GetColor());
+            Paint();
+            Assert.Equal(1, _wins);
+            Assert.Equal(new[] { Color.red, Color.green, purple, Color.blue, game.yellowColor }, game.petals.Select(p => p.color));
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
+        public void BookPenPaintsEachPieceOfTheSymbol()
+        {
+            Chapter();
+            var game = Game<BookInteractive>("FirstSymbolIsCollected");
+            var colors = new[] { Color.red, Color.green, Color.blue, new Color(0.5f, 0, 0.5f, 1), Color.gray, Color.white };
+            var pieces = new[] { (0, 4), (0, 1), (1, 2) }.Select((p, i) =>
+            {
+                var piece = Clickable<Piece>("Piece" + i, i * 3 - 3, 2, game);
+                piece.gameObject.AddComponent<SpriteRenderer>();
+                (piece.symbolId, piece.targetColorId) = ((sbyte)p.Item1, (sbyte)p.Item2);
+                return piece;
+            }).ToList();
+            var stand = Clickable<TakeAndUseObj>("PenStand", 0, -2, game);
+            stand.gameObject.AddComponent<SpriteRenderer>();
+            stand.GetComponent<BoxCollider2D>().enabled = false;
+            stand.MultiUseFlag = true;
+            stand.CollidersToHit = pieces.Select(p => (Collider2D)p.GetComponent<BoxCollider2D>()).ToArray();
+            stand.OnHitEvent = pieces.Select(p => Event(() => game.ChoosePiece(p))).ToArray();
+            var pen = GameScenes.Make<SpriteRenderer>("Pen", stand);
+            var symbols = Enumerable.Range(0, 3).Select(i => GameScenes.Make<Transform>("Symbol" + i, game).gameObject).ToList();
+            GameScenes.Set(game, "colors", colors.ToList());
+            GameScenes.Set(game, "pieces", pieces);
+            GameScenes.Set(game, "pen", pen);
+            GameScenes.Set(game, "symbols", symbols);
+            GameScenes.Set(game, "penStand", stand);
+            game.gameObject.SetActive(true);
+            Host.Step();
+
+            game.SetSymbolId(0);
+            Assert.False(symbols[1].activeSelf);
+            Click(stand);
+            game.AddRedColor();
+            game.AddBlueColor();
+            Assert.Equal(colors[3], pen.color);
+            Click(pieces[1]);
+            Click(pieces[0]);
+            Assert.Equal(0, _wins);
+            game.CleanPen();
+            game.AddRedColor();
+            Click(pieces[1]);
+            Assert.Equal(1, _wins);
+            Assert.Equal(colors[3], pieces[0].sprite.color);
+            Assert.Equal(new Vector3(0, -2, 0), stand.transform.position);
+            Assert.False(stand.GetComponent<BoxCollider2D>().enabled);
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
+        public void ChessPiecesPlayedInEachChainWin()
+        {
+            Chapter();
+            var spine = GameScenes.Make<SkeletonAnimation>("Board");
+            var game = Game<ChessInteractive>();
+            game.animControl = spine.gameObject.AddComponent<SimpleSpineAnimControl>();
+            game.animControl.skeletonAnimation = spine;
+            var candles = Enumerable.Range(0, 5).Select(i => GameScenes.Make<ParticleSystem>("Candle" + i, game)).ToList();
+            var pieces = Enumerable.Range(0, 5).Select(i => GameScenes.Make<Transform>("Piece" + i, game).gameObject).ToArray();
+            GameScenes.Set(game, "chains", new[] { new ChessInteractive.Chain { notes = new ushort[] { 0, 3 } }, new ChessInteractive.Chain { notes = new ushort[] { 4 } } });
+            GameScenes.Set(game, "candles", candles);
+            GameScenes.Set(game, "pieces", pieces);
+            GameScenes.Set(game, "buttonCollider", GameScenes.Make<BoxCollider2D>("HintButton", game));
+            GameScenes.Set(game, "highlightButtonSprite", GameScenes.Make<SpriteRenderer>("HintLight", game));
+            game.gameObject.SetActive(true);
+            Host.Step();
+
+            game.PlayChainsAnimation();
+            Host.Run(1.5f);
+            Assert.True(candles[3].isPlaying && !candles[0].isPlaying);
+            game.SelectPiece(0);
+            Assert.Null(spine.AnimationName);
+            Host.Run(1.4f);
+            game.SelectPiece(3);
+            Assert.Equal("queen0", spine.AnimationName);
+            game.SelectPiece(0);
+            game.SelectPiece(3);
+            Assert.False(pieces[3].activeSelf);
+            Assert.Equal("action1", spine.AnimationName);
+            game.SelectPiece(4);
+            Host.Run(2.1f);
+            game.SelectPiece(4);
+            Assert.Equal(1, _wins);
+            Assert.False(pieces[4].activeSelf);
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
+        public void CrystalsPressedInSequenceWin()
+        {
+            Chapter();
+            var game = Game<CrystalsInteractive>();
+            var crystals = Enumerable.Range(0, 3).Select(i => GameScenes.Make<SpriteRenderer>("Crystal" + i, game)).ToList();
+            crystals.ForEach(c => c.color = Color.clear);
+            GameScenes.Set(game, "crystals", crystals);
+            GameScenes.Set(game, "sequence", new ushort[] { 2, 0, 1 });
+            game.gameObject.SetActive(true);
+            Host.Step();
+
+            game.PlayAnimation(false);
+            Host.Run(1.1f);
+            Assert.Equal(Color.white, crystals[1].color);
+            Host.Run(0.5f);
+            Assert.Equal(Color.clear, crystals[1].color);
+            game.SelectCrystal(1);
+            Host.Run(0.7f);
+            Assert.Equal(Color.clear, crystals[1].color);
+            foreach (var id in new[] { 2, 0, 1 })
+            {
+                game.SelectCrystal(id);
+            }
+            Host.Run(0.3f);
+            Assert.Equal(1, _wins);
+            Assert.True(crystals.All(c => c.color == Color.white));
             Assert.Empty(Host.Errors);
         }
     }
