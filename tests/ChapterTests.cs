@@ -1,0 +1,173 @@
+using System;
+using System.IO;
+using System.Linq;
+using Example;
+using Gameplay;
+using Gameplay.Animation;
+using Gameplay.Animation.Fade;
+using Gameplay.Button;
+using Gameplay.Hint;
+using Gameplay.Inventory;
+using Gameplay.Logic;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using EventTrigger = Gameplay.Logic.EventTrigger;
+using Object = UnityEngine.Object;
+
+namespace Tests
+{
+    /// <summary>
+    /// Chapter jobs: a chapter scene (build index 2) as the game holds it, over the kept objects, its
+    /// item prefabs and the Resources prefabs the code loads by path.
+    /// </summary>
+    public class ChapterTests : World
+    {
+        private GameObject _hammer;
+        private GameObject _key;
+        private SpriteRenderer[] _usePics;
+        private ItemsAnimation _flights;
+
+        /// <summary>Builds the kept objects and loads chapter 1 with the objects <paramref name="build"/> adds.</summary>
+        private void Chapter(Action build = null)
+        {
+            GameScenes.BuildKeptObjects();
+            Set(GameScenes.DataManager, "translate", GameScenes.Translations((202, "Not this one"), (200, "Not yet"), (201, "Not yet"),
+                (279, "Not yet"), (280, "Not yet"), (281, "Not yet"), (500, "Hammer"), (30, "I need a hammer")));
+            GameManager.CurrentPlayerName = "Tester";
+            var inventory = GameScenes.Inventory;
+            inventory.InventoryPanel.transform.position = new Vector3(0, -4, 0);
+            for (var i = 0; i < inventory.SlotList.Length; i++)
+            {
+                inventory.SlotList[i].transform.localPosition = new Vector3(i * 1.5f - 4.5f, 0, -1);
+            }
+            inventory.InventoryPanel.ScrollLeftButton.transform.localPosition = new Vector3(-6.5f, 0, -1);
+            inventory.InventoryPanel.ScrollRightButton.transform.localPosition = new Vector3(6.5f, 0, -1);
+            var label = inventory.ItemLabel;
+            label.gameObject.AddComponent<TextMesh>();
+            label.gameObject.AddComponent<MeshRenderer>();
+            label.BackPlane = new GameObject("BackPlane");
+            _flights = inventory.gameObject.AddComponent<ItemsAnimation>();
+            _flights.HintPrefab = Host.NewPrefab("HintFly", typeof(SpriteRenderer));
+            _flights.PuzzlePrefab = Host.NewPrefab("PuzzleFly", typeof(SpriteRenderer));
+            _flights.HintOnClickPrefab = Host.NewPrefab("HintFx", typeof(ParticleSystem));
+            _flights.ItemOnClickPrefab = Host.NewPrefab("ItemFx", typeof(ParticleSystem));
+            _flights.HintTarget = GameScenes.Make<Transform>("HintTarget", inventory);
+            _flights.PuzzleTarget = GameScenes.Make<Transform>("PuzzleTarget", inventory);
+            Set(inventory, "_itemsAnimation", _flights);
+            inventory.ItemList.Add(_hammer = ItemPrefab("Hammer", 2));
+            inventory.ItemList.Add(_key = ItemPrefab("Key", 1));
+            Resources.Register("CollectItemText", Host.NewPrefab("CollectItemText", typeof(TextMesh), typeof(MeshRenderer), typeof(Collectible)));
+            Resources.Register("SubscreenFrame", Frame("SubscreenFrame", FrameType.Subscreen));
+            Resources.Register("MiniGameFrame", Frame("MiniGameFrame", FrameType.MiniGame));
+            Resources.Register("MagicCircle", Host.NewPrefab("MagicCircle", typeof(SpriteRenderer)));
+            Host.RegisterScene(2, "Chapter1", () =>
+            {
+                GameScenes.Camera();
+                var tasks = GameScenes.Make<TaskManager>("TaskManager");
+                _usePics = new[] { Pic("UsePicBack", tasks), Pic("UsePic", tasks) };
+                tasks.useItemPics = _usePics;
+                build?.Invoke();
+            });
+            Host.Step();
+            SceneManager.LoadScene(2);
+            Host.Step();
+            Host.Step();
+        }
+
+        private static T Set<T>(T target, string field, object value) => GameScenes.Set(target, field, value);
+
+        private static SpriteRenderer Pic(string name, Component parent)
+        {
+            var pic = GameScenes.Make<SpriteRenderer>(name, parent);
+            pic.color = Color.clear;
+            return pic;
+        }
+
+        private static GameObject ItemPrefab(string name, short pieces)
+        {
+            var prefab = Host.NewPrefab(name, typeof(Item), typeof(InventoryPanelBase), typeof(SetCursorType));
+            var item = prefab.GetComponent<Item>();
+            item.EndValue = pieces;
+            item.NameId = 500;
+            item.cursorType = prefab.GetComponent<SetCursorType>();
+            item.usePic = Sprite.Create(new Texture2D(8, 8), new Rect(0, 0, 8, 8), Vector2.zero);
+            return prefab;
+        }
+
+        private static GameObject Frame(string name, FrameType type)
+        {
+            var frame = Host.NewPrefab(name, typeof(Frame));
+            frame.GetComponent<Frame>().Type = type;
+            frame.tag = type.ToString();
+            return frame;
+        }
+
+        /// <summary>A scene object with a collider at (x, y), its component added while the object is inactive.</summary>
+        private static T Thing<T>(string name, float x, float y, Action<T> fill = null, Transform parent = null) where T : Component
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            go.transform.SetParent(parent, false);
+            go.transform.position = new Vector3(x, y, 0);
+            go.AddComponent<BoxCollider2D>();
+            var component = go.AddComponent<T>();
+            fill?.Invoke(component);
+            go.SetActive(true);
+            return component;
+        }
+
+        /// <summary>A piece of an item lying in the scene.</summary>
+        private static GetItem Piece(GameObject item, float x, float y, Transform parent = null) =>
+            Thing<GetItem>("Piece" + item.name + x, x, y, p => p.Item = item, parent);
+
+        /// <summary>The item in the bar, complete as a save restores it (actualized, all pieces).</summary>
+        private static Item Own(GameObject prefab)
+        {
+            Utils.SetItemUpdateSaveData(prefab.name);
+            Utils.ItemSaveData[prefab.name] = (ushort)prefab.GetComponent<Item>().EndValue;
+            GameScenes.Inventory.AddItem(prefab.name);
+            Host.Step();
+            return Bar(prefab.name);
+        }
+
+        private static Item Bar(string name) => GameObject.Find(name)?.GetComponent<Item>();
+
+        private static string Count(Item item) => item.CollectItemText.GetComponent<TextMesh>().text;
+
+        private static string Message() => Object.FindObjectOfType<Gameplay.GameText.MessageBox>()?.TextMesh.text;
+
+        private static int Heard(MyEventType type)
+        {
+            var count = 0;
+            EventManager.StartListening(type.ToString(), () => count++);
+            return count;
+        }
+
+        [Fact]
+        public void ClickOrFireActualizesTheNeededItem()
+        {
+            UseItem nail = null;
+            GetItem piece = null;
+            EventTrigger door = null;
+            Chapter(() =>
+            {
+                nail = Thing<UseItem>("Nail", 0, 2, u => { u.UsedItem = _hammer; u.MessageId = 30; });
+                piece = Piece(_hammer, 3, 2);
+                door = Thing<EventTrigger>("Door", -3, 2, t => { t.TriggerItem = _key; t.TriggerType = TriggerType.Conditional; });
+            });
+            Host.Step();
+            Click(nail);
+
+            Assert.Equal("I need a hammer", Message());
+            Assert.Equal("0 / 2", Count(Bar("Hammer")));
+            Assert.True(piece.IsReadyToTake);
+            Assert.True(Utils.GetUpdateItemSaveData("Hammer"));
+            Assert.Null(nail.GetComponent<EventTrigger>());
+            door.Fire();
+            Host.Step();
+            Assert.Equal("0 / 1", Count(Bar("Key")));
+            Assert.Empty(Host.Errors);
+        }
+    }
+}
