@@ -70,6 +70,7 @@ namespace Tests
                 build?.Invoke();
             });
             Host.Step();
+            GameManager.LoadGame();
             SceneManager.LoadScene(2);
             Host.Step();
             Host.Step();
@@ -137,11 +138,11 @@ namespace Tests
 
         private static string Message() => Object.FindObjectOfType<Gameplay.GameText.MessageBox>()?.TextMesh.text;
 
-        private static int Heard(MyEventType type)
+        private static Func<int> Heard(MyEventType type)
         {
             var count = 0;
             EventManager.StartListening(type.ToString(), () => count++);
-            return count;
+            return () => count;
         }
 
         [Fact]
@@ -167,6 +168,74 @@ namespace Tests
             door.Fire();
             Host.Step();
             Assert.Equal("0 / 1", Count(Bar("Key")));
+            Assert.Empty(Host.Errors);
+        }
+        [Fact]
+        public void PiecesFlyToTheBarAndCompleteTheItem()
+        {
+            EventTrigger chest = null;
+            GetItem first = null, second = null;
+            Chapter(() =>
+            {
+                chest = Thing<EventTrigger>("Chest", 0, 2, t => t.TriggerItem = _hammer);
+                first = Piece(_hammer, -3, 2);
+                second = Piece(_hammer, 3, 2);
+            });
+            var complete = Heard(MyEventType.ItemComplete);
+            Host.Step();
+            Click(first);
+            Assert.Equal("Not yet", Message());
+            Assert.True(first.gameObject.activeSelf);
+
+            Click(chest);
+            Click(first);
+            Host.Run(1.1f);
+            var hammer = Bar("Hammer");
+            Assert.Equal("1 / 2", Count(hammer));
+            Assert.False(first.gameObject.activeSelf);
+            Click(second);
+            Host.Run(1.1f);
+            Assert.Equal("2 / 2", Count(hammer));
+            Assert.True(hammer.IsCollected);
+            Assert.Equal(1, complete());
+            Assert.Equal(2, Utils.ItemSaveData["Hammer"]);
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
+        public void HeldItemIsUsedOnItsTargetAndAWrongOneGoesBack()
+        {
+            UseItem nail = null;
+            var used = 0;
+            Chapter(() => nail = Thing<UseItem>("Nail", 0, 2, u =>
+            {
+                u.UsedItem = _hammer;
+                u.StateKey = SaveKey.S1L1Key08GateIsOpen;
+                u.UnityEvent.AddListener(() => used++);
+            }));
+            Directory.CreateDirectory(GameManager.SaveDataPath);
+            var hammer = Own(_hammer);
+            var key = Own(_key);
+            var wrong = Heard(MyEventType.WrongItemUsed);
+            var slot = key.transform.position;
+            Click(key);
+            Assert.Same(key.gameObject, GameScenes.Inventory.ObjectInCursor);
+            Click(nail);
+            Assert.Equal("Not this one", Message());
+            Assert.Equal(1, wrong());
+            Assert.Null(GameScenes.Inventory.ObjectInCursor);
+            Assert.Equal(slot, key.transform.position);
+
+            Click(hammer);
+            Click(nail);
+            Host.Step();
+            Assert.True(hammer == null);
+            Assert.True(Utils.GetBool("S1L1Key08GateIsOpen"));
+            Assert.Equal(1, used);
+            Assert.False(nail.gameObject.activeSelf);
+            Assert.True(nail.CheckIfDone());
+            Assert.False(Utils.ItemSaveData.ContainsKey("Hammer"));
+            Assert.True(File.Exists(GameManager.SaveDataPath + "Tester.save"));
             Assert.Empty(Host.Errors);
         }
     }
