@@ -6,6 +6,7 @@ using Gameplay;
 using Gameplay.Animation;
 using Gameplay.Animation.Fade;
 using Gameplay.Button;
+using Gameplay.GameText;
 using Gameplay.Hint;
 using Gameplay.Inventory;
 using Gameplay.Logic;
@@ -236,6 +237,112 @@ namespace Tests
             Assert.True(nail.CheckIfDone());
             Assert.False(Utils.ItemSaveData.ContainsKey("Hammer"));
             Assert.True(File.Exists(GameManager.SaveDataPath + "Tester.save"));
+            Assert.Empty(Host.Errors);
+        }
+        [Fact]
+        public void HoveredItemGrowsNamesItselfAndShowsItsUsePicture()
+        {
+            Chapter();
+            var hammer = Own(_hammer);
+            var shown = Heard(MyEventType.ItemHintActivated);
+            Input.mousePosition = Camera.main.WorldToScreenPoint(hammer.transform.position);
+            Host.Run(0.3f);
+            Assert.Equal(new Vector3(1, 1, 0), hammer.transform.localScale);
+            var label = Object.FindObjectsOfType<ItemLabel>().Single(l => l != GameScenes.Inventory.ItemLabel);
+            Assert.Equal("Hammer", label.GetComponent<TextMesh>().text);
+            Host.Run(0.5f);
+            Assert.Same(hammer.usePic, _usePics[1].sprite);
+            Assert.Equal(Color.white, _usePics[0].color);
+            Assert.Equal(1, shown());
+
+            Input.mousePosition = Camera.main.WorldToScreenPoint(new Vector3(0, 3));
+            Host.Run(0.5f);
+            Assert.Equal(new Vector3(0.8f, 0.8f, 0), hammer.transform.localScale);
+            Assert.False(label.gameObject.activeSelf);
+            Assert.Equal(Color.clear, _usePics[0].color);
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
+        public void ArrowsScrollTheRowPastTheSlots()
+        {
+            Chapter();
+            var items = Enumerable.Range(0, 8).Select(i =>
+            {
+                GameScenes.Inventory.ItemList.Add(ItemPrefab("Item" + i, 1));
+                return Own(GameScenes.Inventory.ItemList.Last());
+            }).ToList();
+            var panel = GameScenes.Inventory.InventoryPanel;
+            Assert.False(items[0].gameObject.activeSelf);
+            Assert.Equal(GameScenes.Inventory.SlotList[6].transform.position, items[7].transform.position);
+            Assert.False(panel.ScrollRightButton.GetComponent<Collider2D>().enabled);
+
+            Click(panel.ScrollLeftButton);
+            Host.Run(0.2f);
+            Assert.True(items[0].gameObject.activeSelf);
+            Assert.False(items[7].gameObject.activeSelf);
+            Assert.False(items[7].CollectItemText.activeSelf);
+            Assert.Equal(GameScenes.Inventory.SlotList[0].transform.position, items[0].transform.position);
+            Assert.Equal(new Vector3(1.3f, 1.3f, 1), panel.ScrollRightButton.transform.localScale);
+            Assert.Equal(Color.white, panel.ScrollRightButton.IdleSprite.color);
+            Assert.Equal(Color.gray, panel.ScrollLeftButton.IdleSprite.color);
+
+            Click(panel.ScrollRightButton);
+            Assert.False(items[0].gameObject.activeSelf);
+            Assert.True(items[7].gameObject.activeSelf);
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
+        public void BarFallsWhenUnlockedAndRisesOnHoverOrForAMiniGame()
+        {
+            Chapter();
+            var panel = GameScenes.Inventory.InventoryPanel;
+            Input.mousePosition = Camera.main.WorldToScreenPoint(panel.transform.position);
+            Host.Step();
+            Input.mousePosition = Camera.main.WorldToScreenPoint(new Vector3(0, 3));
+            panel.OnClick();
+            Host.Run(4.2f);
+            Assert.Equal(-5.35f, panel.transform.position.y, 3);
+
+            Input.mousePosition = Camera.main.WorldToScreenPoint(panel.transform.position);
+            Host.Run(1.2f);
+            Assert.Equal(-4f, panel.transform.position.y, 3);
+
+            panel.OnClick();
+            panel.GoingDown();
+            Host.Run(2.2f);
+            Assert.Equal(-5.6f, panel.transform.position.y, 3);
+            panel.GoingUp();
+            Host.Run(1.2f);
+            Assert.Equal(-4f, panel.transform.position.y, 3);
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
+        public void LoadRestoresTheBarAndANewProfileClearsIt()
+        {
+            Chapter();
+            Directory.CreateDirectory(GameManager.SaveDataPath);
+            Utils.SetItemUpdateSaveData("Hammer");
+            Utils.ItemSaveData["Hammer"] = 2;
+            Utils.ItemSaveData["Key"] = 0;
+            GameManager.SaveGame();
+            GameScenes.Inventory.Restart();
+            Assert.Empty(Utils.ItemSaveData);
+
+            GameManager.LoadGame();
+            Host.Step();
+            Assert.True(Bar("Hammer").IsCollected);
+            Assert.Equal("2 / 2", Count(Bar("Hammer")));
+            Assert.Equal("0 / 1", Count(Bar("Key")));
+
+            GameManager.CurrentPlayerName = "Nobody";
+            GameManager.LoadGame();
+            Host.Step();
+            Assert.Null(Bar("Hammer"));
+            Assert.Null(Bar("Key"));
+            Assert.Empty(Utils.ItemSaveData);
             Assert.Empty(Host.Errors);
         }
     }
