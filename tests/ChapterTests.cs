@@ -48,6 +48,7 @@ namespace Tests
             label.gameObject.AddComponent<TextMesh>();
             label.gameObject.AddComponent<MeshRenderer>();
             label.BackPlane = new GameObject("BackPlane");
+            Set(inventory.pauseView.GetComponent<CanvasGroup>(), "blocksRaycasts", false);
             _flights = inventory.gameObject.AddComponent<ItemsAnimation>();
             _flights.HintPrefab = Host.NewPrefab("HintFly", typeof(SpriteRenderer));
             _flights.PuzzlePrefab = Host.NewPrefab("PuzzleFly", typeof(SpriteRenderer));
@@ -117,6 +118,13 @@ namespace Tests
             fill?.Invoke(component);
             go.SetActive(true);
             return component;
+        }
+
+        private static Transform At(string name, float x, float y)
+        {
+            var spot = new GameObject(name).transform;
+            spot.position = new Vector3(x, y);
+            return spot;
         }
 
         /// <summary>A piece of an item lying in the scene.</summary>
@@ -343,6 +351,273 @@ namespace Tests
             Assert.Null(Bar("Hammer"));
             Assert.Null(Bar("Key"));
             Assert.Empty(Utils.ItemSaveData);
+            Assert.Empty(Host.Errors);
+        }
+        [Fact]
+        public void MagicBookTakesItsHeldItemsAndFinishes()
+        {
+            MagicBook book = null;
+            var finished = 0;
+            Chapter(() => book = Thing<MagicBook>("Book", 0, 0.5f, b =>
+            {
+                b.Position0 = b.transform;
+                b.PositionList = Enumerable.Range(0, 3).Select(i => At("Spot" + i, i * 2 - 2, 2.5f)).ToList();
+                b.ItemPrefabsList.AddRange(new[] { _hammer, _key });
+                b.OnFinishEvent.AddListener(() => finished++);
+            }));
+            var hammer = Own(_hammer);
+            var key = Own(_key);
+            Click(book);
+            Host.Run(0.6f);
+            MagicCircle Circle(string name) => Object.FindObjectsOfType<MagicCircle>().Single(c => c.name == name);
+            Assert.Equal(new Vector2(2, 2.5f), (Vector2)Circle("Key").transform.position);
+
+            Click(hammer);
+            Click(Circle("Hammer"));
+            Host.Step();
+            Assert.True(hammer == null);
+            Assert.True(Utils.GetBool("Hammer"));
+            Assert.Equal(new Vector2(-2, 2.5f), (Vector2)Circle("Key").transform.position);
+            Assert.Equal(0, finished);
+            Click(key);
+            Click(Circle("Key"));
+            Host.Step();
+            Assert.Equal(1, finished);
+            Assert.True(book == null);
+            Assert.True(key == null);
+            Assert.Empty(Utils.ItemSaveData);
+            Assert.Empty(Host.Errors);
+        }
+
+        private static PuzzleClick Petal(string name, float x) => Thing<PuzzleClick>(name, x, 2.5f, p =>
+        {
+            p.Type = ClickableType.Hint;
+            p.GetComponent<BoxCollider2D>().enabled = false;
+            var fade = p.gameObject.AddComponent<FadeTo>();
+            fade.Sprite = p.gameObject.AddComponent<SpriteRenderer>();
+            fade.PlayOnStart = false;
+            fade.To = 1;
+            var loop = GameScenes.Make<FadeLoop>("Glow", p);
+            loop.Sprite = loop.gameObject.AddComponent<SpriteRenderer>();
+            loop.gameObject.SetActive(false);
+        });
+
+        [Fact]
+        public void PetalFliesAsAHintAndAnotherComesBackLater()
+        {
+            PuzzleClick first = null, second = null;
+            Chapter(() =>
+            {
+                first = Petal("Petal1", -3);
+                second = Petal("Petal2", 3);
+                GameScenes.Make<HintActivator>("Hints").HintLists.Add(new HintActivator.HintCollectLists
+                    { HintsToCollect = new[] { first.gameObject, second.gameObject } });
+            });
+            Host.Run(1.1f);
+            Assert.Equal(1, first.GetComponent<SpriteRenderer>().color.a);
+            Assert.True(first.GetComponentInChildren<FadeLoop>().gameObject.activeSelf);
+            Utils.HintNo = 3;
+            Click(first);
+            Assert.Equal(4, Utils.HintNo);
+            Assert.False(first.GetComponent<Collider2D>().enabled);
+            Assert.Equal(0, first.GetComponent<SpriteRenderer>().color.a);
+            Host.Run(14);
+            Assert.Contains(GameScenes.GameManager.uIAudioSource.Played, c => c.name == "PetalReceive");
+            Assert.False(second.GetComponent<Collider2D>().enabled);
+            Host.Run(2.2f);
+            Assert.True(second.GetComponent<Collider2D>().enabled);
+            Assert.True(second.GetComponentInChildren<FadeLoop>().gameObject.activeSelf);
+
+            Click(second);
+            Host.Run(17);
+            Assert.Equal(5, Utils.HintNo);
+            Assert.False(first.GetComponent<Collider2D>().enabled || second.GetComponent<Collider2D>().enabled);
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
+        public void HintMarksTheExitTowardAUsefulObjectThenTheObject()
+        {
+            GetItem piece = null;
+            MoveCameraTo exit = null;
+            UseItem nail = null;
+            ButtonTrigger button = null;
+            Chapter(() =>
+            {
+                var here = At("Location1", 0, 0);
+                var there = At("Location2", 20, 0);
+                piece = Piece(_hammer, 1, 2, here);
+                exit = Thing<MoveCameraTo>("ToLocation2", 4, 2, m => m.LocationToGo = there, here);
+                nail = Thing<UseItem>("Nail", 21, 2, u => u.UsedItem = _hammer, there);
+                button = Thing<ButtonTrigger>("HintButton", 6, -2, b => b.TriggeredType = MyEventType.HintClick);
+                var fx = Host.NewPrefab("Marker", typeof(ParticleSystem), typeof(ParticleSystemRenderer));
+                new GameObject("Spark").transform.SetParent(fx.transform);
+                Thing<HintHandler>("HintHandler", 0, -10, h =>
+                {
+                    h.fxPrefab = fx;
+                    h.hintInfoList.Add(new HintHandler.HintInfo { location = here.gameObject, transitions = new[] { exit.transform }, subScreens = new SubScreen[0] });
+                    h.hintInfoList.Add(new HintHandler.HintInfo { location = there.gameObject, transitions = new Transform[0], subScreens = new SubScreen[0] });
+                });
+            });
+            var done = Heard(MyEventType.HintDone);
+            Host.Step();
+            ParticleSystem Marker() => Object.FindObjectsOfType<ParticleSystem>().Single(p => p.name == "Marker(Clone)" && p.gameObject.layer != 17);
+            Click(button);
+            Assert.True(Utils.GetBool("HintUsed"));
+            Assert.True(Marker().isPlaying);
+            Assert.Equal((Vector2)exit.transform.position, (Vector2)Marker().transform.position);
+            Assert.Equal(0, done());
+
+            Click(nail);
+            Click(button);
+            Assert.Equal((Vector2)piece.transform.position, (Vector2)Marker().transform.position);
+            Assert.Equal(1, done());
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
+        public void PuzzleCheckerWinsOnlyWhenEveryPieceIsTaken()
+        {
+            PuzzleClick[] pieces = null;
+            PuzzleChecker checker = null;
+            var wins = 0;
+            Chapter(() =>
+            {
+                var parent = new GameObject("Puzzles").transform;
+                pieces = new[] { -2f, 2f }.Select(x => Thing<PuzzleClick>("Puzzle" + x, x, 2, p =>
+                    p.gameObject.AddComponent<StateOnClick>().OnMouseUpEvent.AddListener(() => p.gameObject.SetActive(false)), parent)).ToArray();
+                checker = GameScenes.Make<PuzzleChecker>("PuzzleChecker");
+                Set(checker, "puzzlesParent", parent.gameObject);
+                Set(checker, "puzzleCheckerView", GameScenes.Panel("CheckerView", checker));
+                Set(checker, "winEvent", new UnityEngine.Events.UnityEvent());
+                ((UnityEngine.Events.UnityEvent)typeof(PuzzleChecker).GetField("winEvent", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(checker)).AddListener(() => wins++);
+            });
+            var flown = Heard(MyEventType.PuzzleFly);
+            Click(pieces[0]);
+            Assert.Equal(1, Utils.PuzzleNum);
+            Assert.True(pieces[0].CheckIfDone());
+            Assert.Equal(1, flown());
+            checker.CheckPuzzles();
+            var view = checker.GetComponentInChildren<CanvasGroup>();
+            Assert.True(view.blocksRaycasts);
+            Assert.True(GameScenes.Inventory.lockingZone.activeSelf);
+            Input.PressKey(KeyCode.Escape);
+            Host.Step();
+            Assert.False(view.blocksRaycasts);
+            Assert.False(GameScenes.Inventory.lockingZone.activeSelf);
+
+            Click(pieces[1]);
+            checker.CheckPuzzles();
+            Assert.Equal(2, Utils.PuzzleNum);
+            Assert.Equal(1, wins);
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
+        public void CloseUpOpensInItsFrameAndClosesByFrameOrByItself()
+        {
+            SubScreen zoom = null;
+            GameObject closeUp = null;
+            Chapter(() =>
+            {
+                var table = new GameObject("Table").transform;
+                table.position = new Vector3(0, 2);
+                closeUp = new GameObject("TableCloseUp") { tag = "Subscreen" };
+                closeUp.SetActive(false);
+                closeUp.AddComponent<SubAutoClose>();
+                zoom = Thing<SubScreen>("TableZoom", 0, 2, z => z.SubscreenPrefab = closeUp, table);
+            });
+            Click(zoom);
+            var frame = Object.FindObjectOfType<Frame>();
+            Assert.True(closeUp.activeSelf);
+            Assert.Equal(new Vector3(0, 2.2f, -27), closeUp.transform.position);
+            Assert.Equal(FrameType.Subscreen, frame.Type);
+            Assert.Equal(new Vector3(0, 2.2f, -26), frame.transform.position);
+            Click(frame);
+            Assert.False(closeUp.activeSelf);
+            Assert.False(frame.gameObject.activeSelf);
+
+            Click(zoom);
+            closeUp.GetComponent<SubAutoClose>().AutoClose();
+            Host.Run(1.4f);
+            Assert.True(closeUp.activeSelf);
+            Host.Run(0.2f);
+            Assert.False(closeUp.activeSelf);
+            Assert.False(frame.gameObject.activeSelf);
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
+        public void CameraPlaysItsIntroThenMovesToTheChosenLocation()
+        {
+            CameraNavigation navigation = null;
+            MoveCameraTo exit = null;
+            var zoomed = 0;
+            Chapter(() =>
+            {
+                var here = At("Location1", 0, 0);
+                var there = At("Location2", 20, 0);
+                navigation = Camera.main.gameObject.AddComponent<CameraNavigation>();
+                navigation.Block = Thing<BoxCollider2D>("Block", 0, -20);
+                navigation.Block.enabled = false;
+                navigation.mainBlock = new GameObject("MainBlock");
+                navigation.locationsTransforms = new[] { here, there };
+                navigation.onCompleteZoomEvent.AddListener(() => zoomed++);
+                exit = Thing<MoveCameraTo>("ToLocation2", 4, 2, m => { m.LocationToGo = there; m.WaitingTime = 0.5f; });
+            });
+            var changed = Heard(MyEventType.LocationChange);
+            Host.Run(0.3f);
+            Assert.True(navigation.mainBlock.activeSelf);
+            Host.Run(7);
+            Assert.Equal(1, zoomed);
+            Assert.False(navigation.mainBlock.activeSelf);
+            Assert.True(GameScenes.Inventory.inventoryCamera.enabled);
+
+            Click(exit);
+            Assert.Equal(2, Utils.LocationNo);
+            Assert.True(navigation.Block.enabled);
+            Assert.True(GameScenes.Inventory.inventoryBlock.activeSelf);
+            Host.Run(8);
+            Assert.Equal(1, changed());
+            Assert.Equal(20, navigation.transform.position.x, 1);
+            Assert.Equal(-10, navigation.transform.position.z);
+            Assert.False(navigation.Block.enabled);
+            Assert.False(GameScenes.Inventory.inventoryBlock.activeSelf);
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
+        public void ToolIsCarriedToItsTargetOrPutBack()
+        {
+            TakeAndUseObj torch = null;
+            SpriteRenderer candle = null;
+            var lit = 0;
+            Chapter(() =>
+            {
+                candle = Thing<SpriteRenderer>("Candle", 3, 2);
+                torch = Thing<TakeAndUseObj>("Torch", -3, 2, t =>
+                {
+                    t.gameObject.AddComponent<SpriteRenderer>();
+                    t.CollidersToHit = new Collider2D[] { candle.GetComponent<BoxCollider2D>() };
+                    t.OnHitEvent = new[] { new UnityEngine.Events.UnityEvent() };
+                    t.OnHitEvent[0].AddListener(() => lit++);
+                });
+            });
+            Click(torch);
+            Assert.True(torch.IsOnCursor());
+            Input.mousePosition = Camera.main.WorldToScreenPoint(new Vector3(0, 3));
+            Host.Step();
+            Assert.Equal(new Vector3(0, 3), torch.transform.position);
+            ClickAt(new Vector3(0, 3));
+            Assert.False(torch.IsOnCursor());
+            Assert.Equal(new Vector3(-3, 2), torch.transform.position);
+            Assert.Equal(0, lit);
+
+            Click(torch);
+            Click(candle);
+            Assert.Equal(1, lit);
+            Assert.False(torch.IsOnCursor());
+            Assert.False(torch.GetComponent<SpriteRenderer>().enabled);
             Assert.Empty(Host.Errors);
         }
     }
