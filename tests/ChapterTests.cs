@@ -155,18 +155,22 @@ namespace Tests
         }
 
         [Fact]
-        public void ClickOrFireActualizesTheNeededItem()
+        public void ClickStartOrFireActualizesTheNeededItemOnce()
         {
             UseItem nail = null;
             GetItem piece = null;
             EventTrigger door = null;
+            var rope = ItemPrefab("Rope", 1);
             Chapter(() =>
             {
+                GameScenes.Inventory.ItemList.Add(rope);
                 nail = Thing<UseItem>("Nail", 0, 2, u => { u.UsedItem = _hammer; u.MessageId = 30; });
                 piece = Piece(_hammer, 3, 2);
-                door = Thing<EventTrigger>("Door", -3, 2, t => { t.TriggerItem = _key; t.TriggerType = TriggerType.Conditional; });
+                door = Thing<EventTrigger>("Door", -3, 2, t => { t.TriggerItem = rope; t.TriggerType = TriggerType.Conditional; });
+                Thing<EventTrigger>("Bell", -3, 0, t => { t.TriggerItem = _key; t.TriggerType = TriggerType.Instantly; });
             });
             Host.Step();
+            Assert.Equal("0 / 1", Count(Bar("Key")));
             Click(nail);
 
             Assert.Equal("I need a hammer", Message());
@@ -176,9 +180,16 @@ namespace Tests
             Assert.Null(nail.GetComponent<EventTrigger>());
             door.Fire();
             Host.Step();
+            Assert.Equal("0 / 1", Count(Bar("Rope")));
+
+            SceneManager.LoadScene(2);
+            Host.Run(0.1f);
+            Assert.True(piece.IsReadyToTake);
             Assert.Equal("0 / 1", Count(Bar("Key")));
+            Assert.Equal(0, Utils.ItemSaveData["Key"]);
             Assert.Empty(Host.Errors);
         }
+
         [Fact]
         public void PiecesFlyToTheBarAndCompleteTheItem()
         {

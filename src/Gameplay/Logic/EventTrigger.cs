@@ -22,11 +22,11 @@ namespace Gameplay.Logic
 
         private void Start()
         {
-            // An item that is already saved removes this trigger. TriggerType is checked
-            // afterwards regardless.
+            // An item that is already saved removes this trigger.
             if (Utils.GetUpdateItemSaveData(TriggerItem.name))
             {
                 Destroy(this);
+                return;
             }
             else
             {
