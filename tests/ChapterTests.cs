@@ -11,6 +11,7 @@ using Gameplay.Hint;
 using Gameplay.Inventory;
 using Gameplay.Logic;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using Xunit;
 using EventTrigger = Gameplay.Logic.EventTrigger;
@@ -27,7 +28,6 @@ namespace Tests
         private GameObject _hammer;
         private GameObject _key;
         private SpriteRenderer[] _usePics;
-        private ItemsAnimation _flights;
 
         /// <summary>Builds the kept objects and loads chapter 1 with the objects <paramref name="build"/> adds.</summary>
         private void Chapter(Action build = null)
@@ -48,15 +48,15 @@ namespace Tests
             label.gameObject.AddComponent<TextMesh>();
             label.gameObject.AddComponent<MeshRenderer>();
             label.BackPlane = new GameObject("BackPlane");
-            Set(inventory.pauseView.GetComponent<CanvasGroup>(), "blocksRaycasts", false);
-            _flights = inventory.gameObject.AddComponent<ItemsAnimation>();
-            _flights.HintPrefab = Host.NewPrefab("HintFly", typeof(SpriteRenderer));
-            _flights.PuzzlePrefab = Host.NewPrefab("PuzzleFly", typeof(SpriteRenderer));
-            _flights.HintOnClickPrefab = Host.NewPrefab("HintFx", typeof(ParticleSystem));
-            _flights.ItemOnClickPrefab = Host.NewPrefab("ItemFx", typeof(ParticleSystem));
-            _flights.HintTarget = GameScenes.Make<Transform>("HintTarget", inventory);
-            _flights.PuzzleTarget = GameScenes.Make<Transform>("PuzzleTarget", inventory);
-            Set(inventory, "_itemsAnimation", _flights);
+            inventory.pauseView.GetComponent<CanvasGroup>().blocksRaycasts = false;
+            var flights = inventory.gameObject.AddComponent<ItemsAnimation>();
+            flights.HintPrefab = Host.NewPrefab("HintFly", typeof(SpriteRenderer));
+            flights.PuzzlePrefab = Host.NewPrefab("PuzzleFly", typeof(SpriteRenderer));
+            flights.HintOnClickPrefab = Host.NewPrefab("HintFx", typeof(ParticleSystem));
+            flights.ItemOnClickPrefab = Host.NewPrefab("ItemFx", typeof(ParticleSystem));
+            flights.HintTarget = GameScenes.Make<Transform>("HintTarget", inventory);
+            flights.PuzzleTarget = GameScenes.Make<Transform>("PuzzleTarget", inventory);
+            Set(inventory, "_itemsAnimation", flights);
             inventory.ItemList.Add(_hammer = ItemPrefab("Hammer", 2));
             inventory.ItemList.Add(_key = ItemPrefab("Key", 1));
             Resources.Register("CollectItemText", Host.NewPrefab("CollectItemText", typeof(TextMesh), typeof(MeshRenderer), typeof(Collectible)));
@@ -72,6 +72,7 @@ namespace Tests
                 build?.Invoke();
             });
             Host.Step();
+            // As the menu does: the profile loads (no save yet: a fresh bar), then the chapter.
             GameManager.LoadGame();
             SceneManager.LoadScene(2);
             Host.Step();
@@ -500,8 +501,9 @@ namespace Tests
                 checker = GameScenes.Make<PuzzleChecker>("PuzzleChecker");
                 Set(checker, "puzzlesParent", parent.gameObject);
                 Set(checker, "puzzleCheckerView", GameScenes.Panel("CheckerView", checker));
-                Set(checker, "winEvent", new UnityEngine.Events.UnityEvent());
-                ((UnityEngine.Events.UnityEvent)typeof(PuzzleChecker).GetField("winEvent", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(checker)).AddListener(() => wins++);
+                var win = new UnityEvent();
+                win.AddListener(() => wins++);
+                Set(checker, "winEvent", win);
             });
             var flown = Heard(MyEventType.PuzzleFly);
             Click(pieces[0]);
@@ -610,7 +612,7 @@ namespace Tests
                 {
                     t.gameObject.AddComponent<SpriteRenderer>();
                     t.CollidersToHit = new Collider2D[] { candle.GetComponent<BoxCollider2D>() };
-                    t.OnHitEvent = new[] { new UnityEngine.Events.UnityEvent() };
+                    t.OnHitEvent = new[] { new UnityEvent() };
                     t.OnHitEvent[0].AddListener(() => lit++);
                 });
             });
