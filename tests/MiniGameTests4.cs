@@ -1,13 +1,15 @@
+using System.Collections.Generic;
 using System.Linq;
 using Example;
 using Gameplay.Animation;
 using Gameplay.Button;
 using Gameplay.Games;
-using Gameplay.Games.Util;
 using Gameplay.Logic;
 using Spine.Unity;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Tests
@@ -46,6 +48,40 @@ namespace Tests
 
         private static SpriteRenderer[] Sprites(string name, int count) =>
             Enumerable.Range(0, count).Select(i => GameScenes.Make<SpriteRenderer>(name + i)).ToArray();
+
+        /// <summary>A symbol's authored line: points 0.25 apart along y = 2.</summary>
+        private static LineRenderer Line(string name, Component parent, bool reversed = false)
+        {
+            var line = GameScenes.Make<LineRenderer>(name, parent);
+            var points = Enumerable.Range(0, 12).Select(i => new Vector3(-1.5f + 0.25f * i, 2, 0));
+            line.positionCount = 12;
+            line.SetPositions((reversed ? points.Reverse() : points).ToArray());
+            return line;
+        }
+
+        private static Vector3[] Points(LineRenderer line)
+        {
+            var points = new Vector3[line.positionCount];
+            line.GetPositions(points);
+            return points;
+        }
+
+        /// <summary>The pointer through each point with the left button held, a frame each.</summary>
+        private static void Drag(IEnumerable<Vector3> points)
+        {
+            foreach (var point in points)
+            {
+                Input.mousePosition = Camera.main.WorldToScreenPoint(point);
+                Input.SetMouseButton(0, true);
+                Host.Step();
+            }
+        }
+
+        private static void Release(float wait)
+        {
+            Input.SetMouseButton(0, false);
+            Host.Run(wait);
+        }
 
         [Fact]
         public void TilesRiseToLevelTwoAndLiftOnWin()
@@ -186,6 +222,153 @@ namespace Tests
 
             Assert.Equal(1, done);
             Assert.False(game.bellowsCollider.enabled);
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
+        public void DrawingTracesTheSymbolWithTheBall()
+        {
+            Scene();
+            var manager = GameScenes.Make<DrawingManager>("DrawingManager");
+            var line = Line("Symbol1", manager);
+            var path = Points(line);
+            var ball = GameScenes.Make<CircleCollider2D>("Ball1");
+            ball.transform.position = path[0];
+            ball.enabled = false;
+            ball.gameObject.AddComponent<StateOnClick>().UnityEvent.AddListener(manager.Go);
+            manager.symbolRendererList = new List<LineRenderer> { line };
+            manager.balls = new List<GameObject> { ball.gameObject };
+            manager.colliders = new List<Collider2D> { ball };
+            manager.winEvents = new List<UnityEvent> { new UnityEvent() };
+            manager.TraceTolerance = 0.2f;
+            manager.FailTolerance = 1;
+            manager.MagicFxPrefab = Host.NewPrefab("MagicFx", typeof(ParticleSystem));
+            int won = 0, complete = 0;
+            manager.winEvents[0].AddListener(() => won++);
+            EventManager.StartListening(MyEventType.DrawingComplete.ToString(), () => complete++);
+            Host.Step();
+            manager.StartDrawing(1);
+
+            Drag(path.Take(3).Append(path[3] + Vector3.up * 2));
+            Assert.Equal(Color.red, line.startColor);
+            Assert.Equal(path[0], ball.transform.position);
+            Release(0.6f);
+            Assert.Equal(0, line.positionCount);
+            Drag(path);
+            Assert.Equal(12, line.positionCount);
+            Release(0.3f);
+
+            Assert.Equal(1, won);
+            Assert.Equal(1, complete);
+            Assert.False(ball.enabled);
+            Assert.False(line.gameObject.activeSelf);
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
+        public void TracingFollowsTheGestureThroughBothSymbols()
+        {
+            Scene();
+            var game = GameScenes.Make<TracingGame>("TracingGame");
+            game.Camera = Camera.main;
+            game.TraceTolerance = 0.2f;
+            game.FailTolerance = 1;
+            game.SymbolRendererList = new[] { Line("Symbol0", game), Line("Symbol1", game, true) };
+            var symbol = game.SymbolRendererList[1];
+            var path = Points(symbol);
+            var start = new[] { path[0] + Vector3.right * 0.1f };
+            Host.Step();
+            Assert.False(game.SymbolRendererList[0].gameObject.activeSelf);
+
+            Drag(start.Concat(path.Take(2)).Append(path[2] + Vector3.up * 2));
+            Assert.Equal(Color.red, symbol.startColor);
+            Release(0.3f);
+            Assert.Equal(0, symbol.positionCount);
+            Assert.Equal(Color.white, symbol.startColor);
+            Drag(start.Concat(path));
+            Release(0.1f);
+
+            Assert.Equal(12, symbol.positionCount);
+            Assert.False(symbol.gameObject.activeSelf);
+            Assert.True(game.SymbolRendererList[0].gameObject.activeSelf);
+            Assert.Equal(0, game.SymbolRendererList[0].positionCount);
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
+        public void PuzzlePiecesDroppedAndTurnedOnTheirNodesFinishThePage()
+        {
+            Managers();
+            var book = GameScenes.Make<CanvasGroup>("PuzzleBook", GameScenes.GameManager);
+            book.transform.localScale = Vector3.one * 0.01f;
+            var game = book.gameObject.AddComponent<PuzzleGame>();
+            game.panel = book;
+            game.puzzlePanel = GameScenes.Panel("PuzzlePanel", book, true);
+            game.leftBorder = GameScenes.Make<RectTransform>("LeftBorder", book);
+            game.leftBorder.localPosition = new Vector3(-600, 400, 0);
+            game.rightBorder = GameScenes.Make<RectTransform>("RightBorder", book);
+            game.rightBorder.localPosition = new Vector3(600, -400, 0);
+            game.topRoot = GameScenes.Make<RectTransform>("TopRoot", book);
+            var pieces = GameScenes.Make<RectTransform>("Pieces", book);
+            game.startPic = GameScenes.Make<Image>("StartPic", book);
+            game.finalPic = GameScenes.Make<Image>("FinalPic", book);
+            game.toLeftButton = GameScenes.Button("ToLeft", book, () => game.NextPage(false));
+            game.toRightButton = GameScenes.Button("ToRight", book, () => game.NextPage(true));
+            game.title = GameScenes.Make<Text>("Title", book);
+            game.description = GameScenes.Make<Text>("Description", book);
+            game.puzzleCounter = GameScenes.Make<Text>("Counter", book);
+            game.notification = GameScenes.Make<SpriteRenderer>("Notification", book);
+            game.blackArea = GameScenes.Make<SpriteRenderer>("BlackArea", book);
+            game.finaleVfx = GameScenes.Make<ParticleSystem>("FinaleVfx", book);
+            game.seal = new GameObject("Seal");
+            game.sceneCamera = GameScenes.Inventory.inventoryCamera;
+            game.PuzzleDataList = new[] { new PuzzleGame.PuzzleData { sprites = new Sprite[12] } };
+            for (var i = 0; i < 12; i++)
+            {
+                var piece = game.puzzleList[i] = GameScenes.Make<Image>("Piece" + i, pieces).gameObject.AddComponent<DragAndDropPuzzle>();
+                piece.puzzle = game;
+                piece.puzzleImage = piece.GetComponent<Image>();
+                piece.transform.localPosition = new Vector3(-150 + 100 * (i % 4), 100 - 100 * (i / 4), 0);
+            }
+            var nodes = game.puzzleList.Select(p => p.transform.position).ToArray();
+            Utils.PuzzleNum = 12;
+            Host.Step();
+            UnityEngine.SceneManagement.SceneManager.LoadScene(2);
+            Host.Step();
+            game.OpenPanel();
+            Host.Run(0.5f);
+            Assert.True(game.notification.enabled);
+
+            var data = new PointerEventData(EventSystem.current);
+            void DropOn(DragAndDropPuzzle piece, Vector3 node)
+            {
+                Input.mousePosition = game.sceneCamera.WorldToScreenPoint(piece.transform.position);
+                piece.OnBeginDrag(data);
+                Input.mousePosition = game.sceneCamera.WorldToScreenPoint(node);
+                piece.OnDrag(data);
+                piece.OnEndDrag(data);
+            }
+            DropOn(game.puzzleList[0], nodes[1]);
+            Assert.Equal(nodes[1].x, game.puzzleList[0].transform.position.x, 3);
+            var clicks = 0;
+            for (var i = 0; i < 12; i++)
+            {
+                var piece = game.puzzleList[i];
+                DropOn(piece, nodes[i]);
+                for (var turns = Mathf.RoundToInt(piece.transform.eulerAngles.z) / 90; turns % 4 != 0; turns++)
+                {
+                    Assert.False(Utils.FinishedPuzzleSaveData[0]);
+                    piece.OnPointerClick(data);
+                    clicks++;
+                }
+            }
+            Host.Run(1);
+
+            Assert.True(Utils.FinishedPuzzleSaveData[0]);
+            Assert.True(clicks > 0);
+            Assert.True(game.finaleVfx.isPlaying);
+            Assert.False(game.notification.enabled);
+            Assert.All(game.puzzleList, p => Assert.False(p.GetComponent<Image>().raycastTarget));
             Assert.Empty(Host.Errors);
         }
     }
