@@ -6,6 +6,7 @@ using Example;
 using Gameplay.Animation;
 using Gameplay.Button;
 using Gameplay.Games;
+using Gameplay.Games.GameMirrorRooftop;
 using Gameplay.Games.GameSpotlight;
 using UnityEngine;
 using UnityEngine.Events;
@@ -26,8 +27,8 @@ namespace Tests
             Stage();
             var go = Hidden("GameSpotlight");
             var game = go.AddComponent<GameSpotlight>();
-            var crystals = Enumerable.Range(0, 3).Select(i => Clickable("Crystal" + i, new Vector3(2 * i - 2, 1), () => game.SelectCrystal(i), go)).ToList();
-            var arrows = Enumerable.Range(1, 4).Select(d => Clickable("Arrow" + d, new Vector3(6, 3 - d), () => game.DragCrystal(d), go)).ToList();
+            var crystals = Enumerable.Range(0, 3).Select(i => Clickable("Crystal" + i, new Vector3(2 * i - 2, 1), go, () => game.SelectCrystal(i))).ToList();
+            var arrows = Enumerable.Range(1, 4).Select(d => Clickable("Arrow" + d, new Vector3(6, 3 - d), go, () => game.DragCrystal(d))).ToList();
             GameScenes.Set(game, "crystals", crystals);
             GameScenes.Set(game, "buttons", arrows);
             GameScenes.Set(game, "highlightedCrystals", crystals.Select(c => c.gameObject.AddComponent<SpriteRenderer>()).ToList());
@@ -56,6 +57,55 @@ namespace Tests
             }
             Won();
             Assert.Equal(new[] { new Vector3(-2, 0), new Vector3(0, 0), new Vector3(2, 0) }, crystals.Select(c => c.transform.localPosition));
+        }
+
+        [Fact]
+        public void MirrorRooftopLeadsEveryRayToItsStar()
+        {
+            Stage();
+            var go = Hidden("GameMirrorRooftop");
+            var game = go.AddComponent<GameMirrorRooftop>();
+            var cells = new Partition[7, 7];
+            var lines = new List<GameMirrorRooftop.RayData>();
+            for (sbyte r = 0; r <= 6; r++)
+            {
+                for (sbyte c = 0; c <= 6; c++)
+                {
+                    lines.Add(new GameMirrorRooftop.RayData { x = r, y = c, sprite = GameScenes.Make<SpriteRenderer>("Ray", go.transform) });
+                    if (r > 0 && c > 0)
+                    {
+                        var cell = cells[r, c] = Clickable("Cell" + r + c, new Vector3(c - 3.5f, 3.5f - r), go).gameObject.AddComponent<Partition>();
+                        cell.gameObject.AddComponent<SpriteRenderer>();
+                        cell.posX = r;
+                        cell.posY = c;
+                        GameScenes.Set(cell, "firstCollisionSprite", GameScenes.Make<SpriteRenderer>("Glow1", cell));
+                        GameScenes.Set(cell, "secondCollisionSprite", GameScenes.Make<SpriteRenderer>("Glow2", cell));
+                    }
+                }
+            }
+            GameScenes.Set(game, "partitions", cells.Cast<Partition>().Where(p => p != null).ToList());
+            GameScenes.Set(game, "horizontalLines", lines);
+            GameScenes.Set(game, "verticalLines", lines.Select(l => new GameMirrorRooftop.RayData { x = l.x, y = l.y, sprite = GameScenes.Make<SpriteRenderer>("Ray", go.transform) }).ToList());
+            Play(game, game.winEvent);
+            Assert.True(cells[2, 3].GetComponent<SpriteRenderer>().enabled);
+
+            Click(cells[2, 3]);
+            Click(cells[3, 2]);
+            Assert.Equal(Vector3.one, cells[3, 2].transform.localScale);
+            Click(cells[2, 2]);
+            Assert.True(cells[2, 2].GetComponent<SpriteRenderer>().enabled);
+            Assert.False(cells[2, 3].GetComponent<SpriteRenderer>().enabled);
+            ClickAt(ResetAt);
+            Assert.True(cells[2, 3].GetComponent<SpriteRenderer>().enabled);
+            Assert.False(cells[2, 2].GetComponent<SpriteRenderer>().enabled);
+            foreach (var (from, to) in new[] { (23, 22), (32, 33), (52, 42), (45, 53), (66, 55) })
+            {
+                Click(cells[from / 10, from % 10]);
+                Click(cells[to / 10, to % 10]);
+            }
+            Won();
+            Assert.Equal(Quaternion.Euler(0, 0, 90), cells[5, 5].transform.localRotation);
+            Assert.Contains(lines, l => l.sprite.enabled);
         }
 
         /// <summary>
@@ -91,11 +141,14 @@ namespace Tests
         }
 
         /// <summary>A sprite the player clicks, wired as the scene wires a ButtonEvent.</summary>
-        private static Collider2D Clickable(string name, Vector3 at, Action onClick, GameObject parent)
+        private static Collider2D Clickable(string name, Vector3 at, GameObject parent, Action onClick = null)
         {
             var collider = GameScenes.Make<BoxCollider2D>(name, parent.transform);
             collider.transform.localPosition = at;
-            collider.gameObject.AddComponent<ButtonEvent>().Event.AddListener(() => onClick());
+            if (onClick != null)
+            {
+                collider.gameObject.AddComponent<ButtonEvent>().Event.AddListener(() => onClick());
+            }
             return collider;
         }
 
