@@ -6,6 +6,7 @@ using Example;
 using Gameplay.Animation;
 using Gameplay.Button;
 using Gameplay.Games;
+using Gameplay.Games.GameLyre;
 using Gameplay.Games.GameMirrorRooftop;
 using Gameplay.Games.GameSpotlight;
 using UnityEngine;
@@ -106,6 +107,42 @@ namespace Tests
             Won();
             Assert.Equal(Quaternion.Euler(0, 0, 90), cells[5, 5].transform.localRotation);
             Assert.Contains(lines, l => l.sprite.enabled);
+        }
+
+        [Fact]
+        public void LyreTakesItsStonesInSequence()
+        {
+            Stage();
+            var go = Hidden("GameLyre");
+            var game = go.AddComponent<GameLyre>();
+            var stones = Enumerable.Range(0, 3).Select(i => Clickable("Stone" + i, new Vector3(2 * i - 2, -2), go, () => game.SelectStone(i))).ToList();
+            var bubbles = stones.Select((s, i) => GameScenes.Set(GameScenes.Make<Bubble>("Bubble", s), "id", i)).ToList();
+            bubbles.ForEach(b => b.transform.localPosition = new Vector3(0, 0.15f));
+            var lights = Enumerable.Range(0, 4).Select(i => new GameObject("Light" + i)).ToList();
+            GameScenes.Set(game, "sequence", new ushort[] { 2, 0, 1, 2 });
+            GameScenes.Set(game, "bubbles", bubbles);
+            GameScenes.Set(game, "buttons", stones);
+            GameScenes.Set(game, "seaweedLights", lights);
+            Play(game, game.winEvent);
+            Func<IEnumerable<bool>> lit = () => lights.Select(l => l.activeSelf);
+
+            Click(stones[1]);
+            Click(stones[2]);
+            Assert.True(bubbles[1].transform.localPosition.y > 0.15f);
+            Click(stones[0]);
+            Assert.Equal(new[] { false, true, false, false }, lit());
+            ClickAt(ResetAt);
+            Assert.Equal(new Vector3(0, 0.15f), bubbles[1].transform.localPosition);
+            Assert.DoesNotContain(true, lit());
+            Click(stones[2]);
+            Click(stones[0]);
+            Click(stones[1]);
+            Click(stones[2]);
+            Assert.Equal(new[] { false, false, true, false }, lit());
+            Host.Run(2);
+            Click(stones[2]);
+            Assert.Equal(new[] { false, false, false, true }, lit());
+            Won();
         }
 
         /// <summary>
