@@ -8,6 +8,7 @@ using Gameplay.Button;
 using Gameplay.Games;
 using Gameplay.Games.GameLyre;
 using Gameplay.Games.GameMirrorRooftop;
+using Gameplay.Games.GamePlanet;
 using Gameplay.Games.GameSpotlight;
 using UnityEngine;
 using UnityEngine.Events;
@@ -142,6 +143,45 @@ namespace Tests
             Host.Run(2);
             Click(stones[2]);
             Assert.Equal(new[] { false, false, false, true }, lit());
+            Won();
+        }
+
+        [Fact]
+        public void PlanetSwapsAlongACircleUntilRowsAndColumnsHoldEveryType()
+        {
+            Stage();
+            var go = Hidden("GamePlanet");
+            var game = go.AddComponent<GamePlanet>();
+            var planets = new Planet[16];
+            foreach (var id in Enumerable.Range(0, 16))
+            {
+                var (r, c) = (id / 4, id % 4);
+                planets[id] = Clickable("Planet" + id, new Vector3(c * 1.5f - 2.25f, 2.25f - r * 1.5f), go, () => game.SelectedPlanet(planets[id])).gameObject.AddComponent<Planet>();
+                planets[id].startPositionId = id + 1;
+                planets[id].type = id < 2 ? 1 - id : (r + c) % 4;
+            }
+            GameScenes.Set(game, "planets", planets);
+            GameScenes.Set(game, "circles", new[] { 1, 3, 9, 11 }.Select(i => new GamePlanet.PlanetsArray
+            {
+                center = GameScenes.Make<Transform>("Center" + i, go.transform),
+                planets = new[] { i, i + 1, i + 4, i + 5 }
+            }).ToArray());
+            Play(game, game.winEvent);
+
+            Click(planets[0]);
+            Click(planets[4]);
+            Host.Run(1.2f);
+            Assert.Equal((5, 1), (planets[0].currentPositionId, planets[4].currentPositionId));
+            Assert.Equal(planets[4].startPosition, planets[0].transform.localPosition);
+            ClickAt(ResetAt);
+            Assert.Equal(planets[0].startPosition, planets[0].transform.localPosition);
+            Click(planets[0]);
+            Click(planets[15]);
+            Assert.Equal(new Vector3(1.2f, 1.2f, 1), planets[0].transform.localScale);
+            Assert.Equal(16, planets[15].currentPositionId);
+            Click(planets[1]);
+            Assert.Equal(0, _wins);
+            Host.Run(1.2f);
             Won();
         }
 
