@@ -8,6 +8,7 @@ using Gameplay.Button;
 using Gameplay.Games;
 using Gameplay.Games.GameLyre;
 using Gameplay.Games.GameMirrorRooftop;
+using Gameplay.Games.GamePicture;
 using Gameplay.Games.GamePlanet;
 using Gameplay.Games.GameSpotlight;
 using UnityEngine;
@@ -183,6 +184,43 @@ namespace Tests
             Assert.Equal(0, _wins);
             Host.Run(1.2f);
             Won();
+        }
+
+        [Fact]
+        public void PictureTurnsItsZonesUntilEveryFragmentSitsRight()
+        {
+            Stage();
+            var go = Hidden("GamePicture");
+            var game = go.AddComponent<GamePicture>();
+            var win = new[] { 1, 5, 2, 3, 0, 4 };
+            var fragments = Enumerable.Range(0, 12).Select(i =>
+            {
+                var fragment = GameScenes.Make<Fragment>("Fragment" + i, go.transform);
+                fragment.transform.localPosition = new Vector3(i % 4 * 1.2f - 1.8f, 1.2f - i / 4 * 1.2f);
+                fragment.startPositionId = i;
+                fragment.winPositionId = i < 6 ? win[i] : i;
+                return fragment;
+            }).ToList();
+            var buttons = Enumerable.Range(0, 6).Select(i => Clickable("Turn" + i, new Vector3(5, 2 - i), go, () => game.Rotate(i))).ToList();
+            GameScenes.Set(game, "fragments", fragments);
+            GameScenes.Set(game, "buttons", buttons);
+            GameScenes.Set(game, "zones", new[] { 0, 1, 2, 4, 5, 6 }.Select(i => new GamePicture.FragmentsArray { fragments = new[] { i, i + 1, i + 5, i + 4 } }).ToList());
+            Play(game, game.winEvent);
+            var start = fragments.Select(f => f.transform.localPosition).ToList();
+
+            Click(buttons[1]);
+            Click(buttons[0]);
+            Host.Run(0.5f);
+            Assert.Equal(start[2], fragments[1].transform.localPosition);
+            Assert.Equal(start[0], fragments[0].transform.localPosition);
+            foreach (var turn in new[] { 1, 1, 1, 0 })
+            {
+                Click(buttons[turn]);
+                Host.Run(0.5f);
+            }
+            Won();
+            Assert.Equal(start[1], fragments[0].transform.localPosition);
+            Assert.Equal(start[2], fragments[2].transform.localPosition);
         }
 
         /// <summary>
