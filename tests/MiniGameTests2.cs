@@ -9,6 +9,7 @@ using Gameplay.Games;
 using Gameplay.Games.GameLyre;
 using Gameplay.Games.GameMirrorRooftop;
 using Gameplay.Games.GamePicture;
+using Gameplay.Games.Util;
 using Gameplay.Games.GamePlanet;
 using Gameplay.Games.GameSpotlight;
 using UnityEngine;
@@ -223,6 +224,46 @@ namespace Tests
             Assert.Equal(start[2], fragments[2].transform.localPosition);
         }
 
+        [Fact]
+        public void PathJoinsEachStartToItsEnd()
+        {
+            Stage();
+            var go = Hidden("GamePath");
+            var game = go.AddComponent<GamePath>();
+            var free = new Sprite { name = "Free" };
+            var prefab = Host.NewPrefab("Element", typeof(SpriteRenderer), typeof(CircleCollider2D), typeof(PathNode), typeof(ButtonEvent));
+            prefab.GetComponent<SpriteRenderer>().sprite = free;
+            prefab.GetComponent<CircleCollider2D>().enabled = false;
+            prefab.GetComponent<ButtonEvent>().Event.AddListener(prefab.GetComponent<PathNode>().Selected);
+            (game.rows, game.columns, game.elementRadius, game.elementSpace) = (3, 3, 0.5f, 0.2f);
+            (game.defaultElementSprite, game.elementPrefab, game.upLeftElementPosition) = (free, prefab, new Vector3(-1.2f, 1.2f, -1));
+            game.specialElementsPairs = new[] { "A", "B" }.Select((n, i) => new GamePath.SpecialElementsPair
+            {
+                startElementSprite = new Sprite { name = n }, startElementRow = (ushort)(1 + 2 * i), startElementColumn = 1,
+                endElementSprite = new Sprite { name = n + "End" }, endElementRow = (ushort)(1 + 2 * i), endElementColumn = 3
+            }).ToArray();
+            Play(game, game.winEvent, game.SetUpElements);
+            Assert.True(Utils.GetBool(SaveKey.S2L5Key01MgPathIsActive.ToString()));
+            var cells = go.GetComponentsInChildren<SpriteRenderer>();
+            Func<int, int, Vector3> at = (r, c) => new Vector3(c * 1.2f - 1.2f, 1.2f - r * 1.2f);
+
+            ClickAt(at(0, 0));
+            ClickAt(at(1, 0));
+            Assert.Equal(("A", Color.white), (cells[3].sprite.name, cells[3].color));
+            Assert.Equal(free, cells[1].sprite);
+            ClickAt(ResetAt);
+            Assert.Equal(free, cells[3].sprite);
+            ClickAt(at(1, 1));
+            Assert.Equal(free, cells[4].sprite);
+            ClickAt(at(0, 0));
+            ClickAt(at(0, 1));
+            Assert.Equal(("A", Color.white), (cells[2].sprite.name, cells[2].color));
+            ClickAt(at(2, 0));
+            Assert.Equal(0, _wins);
+            ClickAt(at(2, 1));
+            Won();
+        }
+
         /// <summary>
         /// A mini-game scene: the kept objects, a main camera, the description box prefab, the Reset and Skip
         /// buttons and a description text (id 900).
@@ -268,13 +309,13 @@ namespace Tests
         }
 
         /// <summary>Shows the game's object and activates it as the scene's State event does.</summary>
-        private void Play(AbstractGame game, UnityEvent winEvent)
+        private void Play(AbstractGame game, UnityEvent winEvent, Action activate = null)
         {
             game.DescriptionId = 900;
             winEvent.AddListener(() => _wins++);
             game.gameObject.SetActive(true);
             Host.Step();
-            game.Activate(false);
+            (activate ?? (() => game.Activate(false)))();
             Host.Step();
             Assert.Equal("Solve it", GameObject.Find("MessageBox4MG(Clone)").GetComponent<TextMesh>().text);
         }
