@@ -264,6 +264,64 @@ namespace Tests
             Won();
         }
 
+        [Fact]
+        public void NetMovesRingsUntilEveryYarnLinksItsPair()
+        {
+            Stage();
+            var go = Hidden("GameNet");
+            var game = go.AddComponent<GameNet>();
+            var cursor = GameScenes.Make<SpriteRenderer>("CursorRing", go.transform);
+            cursor.enabled = false;
+            var pillars = new[] { -2, 2 }.Select(x => Clickable("Pillar" + x, new Vector3(x, -1.5f), go)).ToArray();
+            pillars.ToList().ForEach(p => p.enabled = false);
+            var sprites = new Dictionary<string, Transform>();
+            var rings = Enumerable.Range(0, 2).Select(p => Enumerable.Range(0, 3).Select(k =>
+            {
+                var ring = Clickable("Ring" + p + k, new Vector3(4 * p - 2, 1.5f - 0.6f * k), go).gameObject.AddComponent<TakeAndUseObj>();
+                ring.GetComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.5f);
+                ring.SpriteToHide = GameScenes.Make<SpriteRenderer>("AB"[p].ToString() + k, ring);
+                sprites[ring.SpriteToHide.name] = ring.SpriteToHide.transform;
+                (ring.ShownSprite, ring.CollidersToHit) = (cursor, pillars);
+                ring.OnHitEvent = pillars.Select((_, i) => Event(() => { game.ApplyRing(i); game.RemoveRing(p); game.ActivatePillarsColliders(false); })).ToArray();
+                ring.OnTakeEvent.AddListener(() => game.ActivatePillarsColliders(true));
+                ring.OnPutBackEvent.AddListener(() => game.ActivatePillarsColliders(false));
+                ring.gameObject.SetActive(k > 0);
+                return ring.transform;
+            }).ToArray()).ToList();
+            game.ObjectRow = rings.Append(pillars.Select(p => p.transform).ToArray()).Select(t => new ElementsRepository.Transforms { Transform = t }).ToArray();
+            var line = Host.NewPrefab("Line", typeof(SpriteRenderer));
+            Func<string, string, bool, StretchingSprite> yarn = (a, b, shown) =>
+            {
+                var y = GameScenes.Make<StretchingSprite>("Yarn" + a + b, go.transform);
+                (y.SpriteForwardPrefab, y.SpriteBackwardPrefab, y.ActivePosition) = (line, line, cursor.transform);
+                (y.StartPosition, y.EndPosition) = (sprites[a], sprites[b]);
+                y.gameObject.SetActive(shown);
+                return y;
+            };
+            game.Yarns = new[] { yarn("A1", "B2", true), yarn("A2", "B1", true) };
+            game.YarnsStart = new[] { yarn("A1", "B2", false), yarn("A2", "B1", false) };
+            game.YarnsFinal = new[] { yarn("B2", "B0", false), yarn("B1", "A2", false) };
+            Play(game, game.WinEvent);
+            Func<SpriteRenderer> line1 = () => game.Yarns[1].GetComponentInChildren<SpriteRenderer>();
+
+            Click(rings[0][1]);
+            Assert.True(cursor.enabled && pillars[0].enabled);
+            ClickAt(new Vector3(0, 3));
+            Assert.False(cursor.enabled || pillars[0].enabled);
+            Assert.True(sprites["A1"].GetComponent<SpriteRenderer>().enabled);
+            Click(rings[1][1]);
+            Click(pillars[0]);
+            Assert.True(rings[0][0].gameObject.activeSelf && !rings[1][1].gameObject.activeSelf);
+            Assert.Equal((sprites["A2"], sprites["A0"], Color.red), (game.Yarns[1].StartPosition, game.Yarns[1].EndPosition, line1().color));
+            ClickAt(ResetAt);
+            Assert.True(!rings[0][0].gameObject.activeSelf && rings[1][1].gameObject.activeSelf);
+            Assert.Equal(sprites["B1"], game.Yarns[1].EndPosition);
+            Click(rings[0][1]);
+            Click(pillars[1]);
+            Won();
+            Assert.Equal((sprites["B0"], Color.white), (game.Yarns[0].StartPosition, line1().color));
+        }
+
         /// <summary>
         /// A mini-game scene: the kept objects, a main camera, the description box prefab, the Reset and Skip
         /// buttons and a description text (id 900).
@@ -294,6 +352,13 @@ namespace Tests
             go.SetActive(false);
             go.transform.position = new Vector3(0, 0, -1);
             return go;
+        }
+
+        private static UnityEvent Event(UnityAction call)
+        {
+            var e = new UnityEvent();
+            e.AddListener(call);
+            return e;
         }
 
         /// <summary>A sprite the player clicks, wired as the scene wires a ButtonEvent.</summary>
