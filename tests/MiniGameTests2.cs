@@ -322,6 +322,50 @@ namespace Tests
             Assert.Equal((sprites["B0"], Color.white), (game.Yarns[0].StartPosition, line1().color));
         }
 
+        [Fact]
+        public void LeversOpenTheGateOnceEachHandleReachesItsSlot()
+        {
+            Stage();
+            var go = Hidden("GameLevers");
+            var game = go.AddComponent<GameLevers>();
+            var handles = new[] { -3, 0, 3 }.Select((x, i) =>
+            {
+                var handle = GameScenes.Make<DragSprite>("Handle" + i, go.transform);
+                handle.transform.localPosition = new Vector3(x, 0);
+                handle.gameObject.AddComponent<BoxCollider2D>();
+                var pivot = handle.gameObject.AddComponent<CircleCollider2D>();
+                (pivot.radius, pivot.offset) = (0.1f, new Vector2(0, -0.4f));
+                handle.gameObject.AddComponent<Rigidbody2D>().isKinematic = true;
+                var rod = GameScenes.Make<PolygonCollider2D>("Rod" + i, go.transform);
+                rod.transform.localPosition = new Vector3(x, -1);
+                var slot = GameScenes.Make<BoxCollider2D>("Slot" + i, go.transform);
+                (slot.transform.localPosition, slot.size, slot.isTrigger) = (new Vector3(x, 3), new Vector2(1, 0.2f), true);
+                var trigger = slot.gameObject.AddComponent<OnTriggerEvent>();
+                trigger.Trigger = handle.gameObject;
+                trigger.OnTrigEvent.AddListener(() => game.LeverComplete(i + 1));
+                game.ObjectRow = game.ObjectRow.Append(new ElementsRepository.Transforms { Transform = new[] { handle.transform, rod.transform } }).ToArray();
+                game.NodePositionRow = game.NodePositionRow.Append(new ElementsRepository.Vectors { Vector = new[] { new Vector2(x, 0), new Vector2(x, -1) } }).ToArray();
+                game.FinalPositionsRow = game.FinalPositionsRow.Append(new ElementsRepository.Vectors { Vector = new[] { new Vector2(x, 3), new Vector2(x, -1) } }).ToArray();
+                return handle;
+            }).ToList();
+            Play(game, game.WinEvent);
+
+            Drag(handles[0], new Vector3(-3, 3));
+            Assert.False(handles[0].GetComponent<BoxCollider2D>().enabled);
+            Drag(handles[1], new Vector3(0, 1.5f));
+            Assert.Equal(new Vector3(0, 1.5f, -1), handles[1].transform.position);
+            Assert.True(handles[1].GetComponent<Rigidbody2D>().isKinematic);
+            ClickAt(ResetAt);
+            Assert.Equal(new Vector3(0, 0, -1), handles[1].transform.position);
+            Assert.Equal(new Vector3(-3, 3, -1), handles[0].transform.position);
+            Drag(handles[1], new Vector3(0, 3));
+            Assert.Equal(0, _wins);
+            ClickAt(SkipAt);
+            Assert.Equal(new Vector3(3, 3, -1), handles[2].transform.position);
+            Won();
+            Assert.True(Utils.GetBool(SaveKey.S1L1Key08GateIsOpen.ToString()));
+        }
+
         /// <summary>
         /// A mini-game scene: the kept objects, a main camera, the description box prefab, the Reset and Skip
         /// buttons and a description text (id 900).
@@ -352,6 +396,18 @@ namespace Tests
             go.SetActive(false);
             go.transform.position = new Vector3(0, 0, -1);
             return go;
+        }
+
+        /// <summary>Presses on a sprite, moves the held mouse to a world point and lets go, a frame each.</summary>
+        private static void Drag(Component sprite, Vector3 to)
+        {
+            Input.mousePosition = Camera.main.WorldToScreenPoint(sprite.transform.position);
+            Input.SetMouseButton(0, true);
+            Host.Step();
+            Input.mousePosition = Camera.main.WorldToScreenPoint(to);
+            Host.Step();
+            Input.SetMouseButton(0, false);
+            Host.Step();
         }
 
         private static UnityEvent Event(UnityAction call)
