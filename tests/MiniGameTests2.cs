@@ -190,25 +190,7 @@ namespace Tests
         [Fact]
         public void PictureTurnsItsZonesUntilEveryFragmentSitsRight()
         {
-            Stage();
-            var go = Hidden("GamePicture");
-            var game = go.AddComponent<GamePicture>();
-            var win = new[] { 1, 5, 2, 3, 0, 4 };
-            var fragments = Enumerable.Range(0, 12).Select(i =>
-            {
-                var fragment = GameScenes.Make<Fragment>("Fragment" + i, go.transform);
-                fragment.transform.localPosition = new Vector3(i % 4 * 1.2f - 1.8f, 1.2f - i / 4 * 1.2f);
-                fragment.startPositionId = i;
-                fragment.winPositionId = i < 6 ? win[i] : i;
-                return fragment;
-            }).ToList();
-            var buttons = Enumerable.Range(0, 6).Select(i => Clickable("Turn" + i, new Vector3(5, 2 - i), go, () => game.Rotate(i))).ToList();
-            GameScenes.Set(game, "fragments", fragments);
-            GameScenes.Set(game, "buttons", buttons);
-            GameScenes.Set(game, "zones", new[] { 0, 1, 2, 4, 5, 6 }.Select(i => new GamePicture.FragmentsArray { fragments = new[] { i, i + 1, i + 5, i + 4 } }).ToList());
-            Play(game, game.winEvent);
-            var start = fragments.Select(f => f.transform.localPosition).ToList();
-
+            var buttons = Picture(out var fragments, out var start);
             Click(buttons[1]);
             Click(buttons[0]);
             Host.Run(0.5f);
@@ -222,6 +204,46 @@ namespace Tests
             Won();
             Assert.Equal(start[1], fragments[0].transform.localPosition);
             Assert.Equal(start[2], fragments[2].transform.localPosition);
+        }
+
+        [Fact]
+        public void PictureResetShufflesAndSkipPlacesEveryFragment()
+        {
+            Picture(out var fragments, out var start);
+            ClickAt(ResetAt);
+            Assert.Equal(Enumerable.Range(0, 12), fragments.Select(f => f.currentPositionId).OrderBy(i => i));
+            Assert.All(fragments, f => Assert.Equal(start[f.currentPositionId], f.transform.localPosition));
+            Assert.Contains(fragments, f => f.currentPositionId != f.startPositionId);
+            ClickAt(SkipAt);
+            Won();
+            Assert.All(fragments, f => Assert.Equal(start[f.winPositionId], f.transform.localPosition));
+        }
+
+        /// <summary>
+        /// GamePicture with twelve fragments in three rows and six overlapping 2x2 zones, each turned by
+        /// its button; one turn of zone 0 solves it.
+        /// </summary>
+        private List<Collider2D> Picture(out List<Fragment> fragments, out List<Vector3> start)
+        {
+            Stage();
+            var go = Hidden("GamePicture");
+            var game = go.AddComponent<GamePicture>();
+            var win = new[] { 1, 5, 2, 3, 0, 4 };
+            fragments = Enumerable.Range(0, 12).Select(i =>
+            {
+                var fragment = GameScenes.Make<Fragment>("Fragment" + i, go.transform);
+                fragment.transform.localPosition = new Vector3(i % 4 * 1.2f - 1.8f, 1.2f - i / 4 * 1.2f);
+                fragment.startPositionId = i;
+                fragment.winPositionId = i < 6 ? win[i] : i;
+                return fragment;
+            }).ToList();
+            var buttons = Enumerable.Range(0, 6).Select(i => Clickable("Turn" + i, new Vector3(5, 2 - i), go, () => game.Rotate(i))).ToList();
+            GameScenes.Set(game, "fragments", fragments);
+            GameScenes.Set(game, "buttons", buttons);
+            GameScenes.Set(game, "zones", new[] { 0, 1, 2, 4, 5, 6 }.Select(i => new GamePicture.FragmentsArray { fragments = new[] { i, i + 1, i + 5, i + 4 } }).ToList());
+            Play(game, game.winEvent);
+            start = fragments.Select(f => f.transform.localPosition).ToList();
+            return buttons;
         }
 
         [Fact]
