@@ -9,9 +9,9 @@ using Gameplay.Games;
 using Gameplay.Games.GameLyre;
 using Gameplay.Games.GameMirrorRooftop;
 using Gameplay.Games.GamePicture;
-using Gameplay.Games.Util;
 using Gameplay.Games.GamePlanet;
 using Gameplay.Games.GameSpotlight;
+using Gameplay.Games.Util;
 using UnityEngine;
 using UnityEngine.Events;
 using Xunit;
@@ -42,7 +42,6 @@ namespace Tests
             Click(arrows[2]);
             Host.Run(1);
             Assert.Equal(new Vector3(-2, 1), crystals[0].transform.localPosition);
-            var moves = new[] { (0, 3), (2, 4), (1, 4), (0, 1), (1, 2), (1, 1), (1, 2), (2, 3), (2, 2), (1, 3), (1, 4) };
             Click(crystals[0]);
             Click(arrows[2]);
             Host.Run(1);
@@ -50,7 +49,7 @@ namespace Tests
             ClickAt(ResetAt);
             Assert.Equal(new Vector3(-2, 1), crystals[0].transform.localPosition);
             var selected = -1;
-            foreach (var (crystal, direction) in moves)
+            foreach (var (crystal, direction) in new[] { (0, 3), (2, 4), (1, 4), (0, 1), (1, 2), (1, 1), (1, 2), (2, 3), (2, 2), (1, 3), (1, 4) })
             {
                 if (crystal != selected)
                 {
@@ -432,6 +431,7 @@ namespace Tests
             Host.Step();
         }
 
+        /// <summary>An event with one listener, as a scene fills a field of UnityEvents.</summary>
         private static UnityEvent Event(UnityAction call)
         {
             var e = new UnityEvent();
@@ -451,7 +451,10 @@ namespace Tests
             return collider;
         }
 
-        /// <summary>Shows the game's object and activates it as the scene's State event does.</summary>
+        /// <summary>
+        /// Shows the game's object and activates it as the scene does (its State event calls Activate): the
+        /// description box shows the game's text.
+        /// </summary>
         private void Play(AbstractGame game, UnityEvent winEvent, Action activate = null)
         {
             game.DescriptionId = 900;
@@ -461,6 +464,7 @@ namespace Tests
             (activate ?? (() => game.Activate(false)))();
             Host.Step();
             Assert.Equal("Solve it", GameObject.Find("MessageBox4MG(Clone)").GetComponent<TextMesh>().text);
+            Assert.False(File.Exists(GameManager.SaveDataPath + "Tester.save"));
         }
 
         /// <summary>One win: the win event raised, the Reset and Skip buttons hidden, the game saved.</summary>
