@@ -209,8 +209,26 @@ namespace Example
             Set(options, "musicSlider", Make<Slider>("MusicSlider", options));
             Button("OptionsOkButton", options, () => inventory.Options());
             Set(inventory, "optionsView", options);
+            Set(inventory, "puzzleGame", Closed<Gameplay.Games.PuzzleGame>("PuzzleGame", gm));
+            Set(inventory, "illustration", Closed<Illustration>("Illustration", gm));
+            var notification = Make<AchievementsNotificationItem>("AchievementNotification", gm);
+            Set(notification, "image", notification.gameObject.AddComponent<Image>());
+            Set(notification, "titleText", Make<Text>("AchievementTitle", notification));
+            Set(notification, "descriptionText", Make<Text>("AchievementDescription", notification));
+            Set(inventory, "achievementsNotificationItem", notification);
+            Set(inventory, "achievementsAnimation", notification.gameObject.AddComponent<UnityEngine.Animation>());
             inventory.gameObject.SetActive(true);
             Set(gm, "inventory", inventory);
+        }
+
+        /// <summary>A closed book page (puzzles, story pictures): its object inactive, with its CanvasGroup.</summary>
+        private static T Closed<T>(string name, Component parent) where T : Component
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            go.transform.SetParent(parent.transform, false);
+            go.AddComponent<CanvasGroup>();
+            return go.AddComponent<T>();
         }
 
         private static Gameplay.Button.Button Arrow(string name, Component parent)
@@ -223,6 +241,7 @@ namespace Example
         private static void BuildMenu()
         {
             Camera();
+            Make<EventSystem>("EventSystem");
             var menu = MainMenu = Make<MainMenu>("MainMenu");
             menu.mainCanvasGroup = Panel("MainCanvas", menu);
             menu.mainPlayerBgPanel = Panel("PlayerBgPanel", menu.mainCanvasGroup, true);

@@ -103,7 +103,7 @@ private void Awake()
         SceneManager.sceneLoaded += (arg0, mode) =>
         {
             var buildIndex = arg0.buildIndex;
-            if (buildIndex >= 2 && buildIndex <= 5)
+            if (buildIndex >= 2 && buildIndex <= 6)
             {
                 var taskManager = FindObjectOfType<TaskManager>();
                 if (taskManager)
@@ -119,7 +119,7 @@ private void Awake()
 
                 if (darkScreen.color.a > 0f) GoingDark(false);
             }
-            else if (buildIndex >= 2 && buildIndex <= 5)
+            else if (buildIndex >= 2 && buildIndex <= 6)
             {
                 _themeLenght = 0f;
                 _themeIndex = -1;
@@ -158,7 +158,7 @@ private void Update()
         }
 
         var index = SceneManager.GetActiveScene().buildIndex;
-        if (index >= 2 && index <= 5)
+        if (index >= 2 && index <= 6)
         {
             if (_themeLenght <= 0f)
             {
@@ -436,7 +436,7 @@ public static void PlaySound(AudioClip clip)
 
     private void PlaySoundWithDelay(AudioClip clip, float delay)
     {
-        StartCoroutine(Utils.DelayedAction(delay, () => { PlaySound(clip); }));
+        StartCoroutine(Utils.DelayedAction(delay, () => { PlaySound(clip, 0f); }));
     }
 
     public static void PlayMoviesSound(ushort soundIndex)

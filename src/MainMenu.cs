@@ -189,7 +189,7 @@ public class MainMenu : MonoBehaviour
 
     public void SetPlayerName( int index )
     {
-        if( index < 0 || index > _playerList.Count ) {
+        if( index < 0 || index >= _playerList.Count ) {
             return;
         }
 

@@ -62,11 +62,11 @@ namespace Gameplay.Inventory
             _completeItemFx.transform.SetParent(transform);
             _itemSpawnFx.transform.SetParent(transform);
 
-            // The camera is enabled only for build indices 2 to 5, the same range ShowGameOptions
+            // The camera is enabled only for build indices 2 to 6, the same range ShowGameOptions
             // accepts as game scenes.
             SceneManager.sceneLoaded += (scene, mode) =>
             {
-                inventoryCamera.enabled = scene.buildIndex >= 2 && scene.buildIndex <= 5;
+                inventoryCamera.enabled = scene.buildIndex >= 2 && scene.buildIndex <= 6;
             };
         }
 
@@ -148,12 +148,12 @@ namespace Gameplay.Inventory
         /// </summary>
         public bool ShowGameOptions()
         {
-            // Options open only in build indices 2 to 5, with an enabled main camera and no
+            // Options open only in build indices 2 to 6, with an enabled main camera and no
             // locking zone already shown.
             int id = SceneManager.GetActiveScene().buildIndex;
 
             if (Camera.main == null || !Camera.main.enabled ||
-                id < 2 || id > 5 || lockingZone.activeSelf)
+                id < 2 || id > 6 || lockingZone.activeSelf)
                 return false;
 
             // While the puzzle panel is blocking input, the options request closes the puzzle and
