@@ -201,9 +201,9 @@ namespace Example
             inventory.lockingZone.SetActive(false);
             inventory.ItemLabel = Make<ItemLabel>("ItemLabel", gm);
             inventory.pauseView = Set(Make<PauseView>("PauseView", gm), "pauseView", null);
-            Set(inventory.pauseView, "pauseView", inventory.pauseView.gameObject.AddComponent<CanvasGroup>());
+            Set(inventory.pauseView, "pauseView", Hidden(inventory.pauseView.gameObject.AddComponent<CanvasGroup>()));
             var options = Make<OptionsView>("OptionsView", gm);
-            Set(options, "optionsView", options.gameObject.AddComponent<CanvasGroup>());
+            Set(options, "optionsView", Hidden(options.gameObject.AddComponent<CanvasGroup>()));
             Set(options, "toMenuButton", Button("ToMenuButton", options, options.OnOk).gameObject);
             Set(options, "soundSlider", Make<Slider>("SoundSlider", options));
             Set(options, "musicSlider", Make<Slider>("MusicSlider", options));
@@ -227,8 +227,16 @@ namespace Example
             var go = new GameObject(name);
             go.SetActive(false);
             go.transform.SetParent(parent.transform, false);
-            go.AddComponent<CanvasGroup>();
+            Hidden(go.AddComponent<CanvasGroup>());
             return go.AddComponent<T>();
+        }
+
+        /// <summary>A view's CanvasGroup as the scene saves it: closed (transparent, not blocking).</summary>
+        private static CanvasGroup Hidden(CanvasGroup group)
+        {
+            group.alpha = 0;
+            group.blocksRaycasts = false;
+            return group;
         }
 
         private static Gameplay.Button.Button Arrow(string name, Component parent)
