@@ -184,8 +184,8 @@ namespace Tests
         [Fact]
         public void ProgressSavedOnQuitIsLoadedByANewProcess()
         {
-            Application.companyName = "Studio";
-            Application.productName = "Adventure";
+            var names = (Application.companyName, Application.productName);
+            (Application.companyName, Application.productName) = ("Studio", "Adventure");
             Boot();
             Utils.SceneNo = 3;
             Utils.HintNo = 2;
@@ -218,6 +218,7 @@ namespace Tests
             Assert.Equal(2, Utils.HintNo);
             Assert.Equal(0.4f, GameScenes.GameManager.musicAudioSource.volume);
             Assert.True(Utils.AchievementsSaveData[5] && Utils.IllustrationsSaveData[2] && Utils.GetBool("DoorOpen"));
+            (Application.companyName, Application.productName) = names;
         }
     }
 }
