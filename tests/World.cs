@@ -26,6 +26,8 @@ namespace Tests
             Application.streamingAssetsPath = Path.Combine(Folder, "Data", "StreamingAssets");
             Application.persistentDataPath = Path.Combine(Folder, "persistent");
             UnityEngine.Random.InitState(7);
+            (Screen.width, Screen.height, Screen.fullScreen) = (1920, 1080, true);
+            GameManager.pressedESC = null;
             GameScenes.Register();
         }
 
