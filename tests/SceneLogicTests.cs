@@ -2,11 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Example;
+using Data;
 using Gameplay.Button;
+using Gameplay.GameText;
 using Gameplay.Logic;
+using Gameplay.UI;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Tests
@@ -157,6 +161,87 @@ namespace Tests
             Assert.Contains(ui.Played, c => c.name == "ButtonHighlight");
             Assert.Contains(ui.Played, c => c.name == "ButtonPress");
             Assert.Contains(ui.Played, c => c.name == "HintPress");
+            Assert.Empty(Host.Errors);
+        }
+
+        private static void Texts(params (short, string)[] rows) => GameScenes.Set(GameScenes.DataManager, "translate", GameScenes.Translations(rows));
+
+        [Fact]
+        public void MessagesShowThroughTheMessageBox()
+        {
+            Chapter();
+            Texts((277, "Light the candles."), (202, "Not here."), (40, "A key!"));
+            var said = 0;
+            EventManager.StartListening(MyEventType.BBT.ToString(), () => said++);
+            var box = GameScenes.GameManager.GetComponentInChildren<MessageBox>(true);
+            box.GetComponent<UnityEngine.Animation>().clip = new AnimationClip { name = "Message", length = 3 };
+            var messages = Add<ShowMessage>("Messages", m => GameScenes.Set(m, "initialMessages", new List<int> { 40 }));
+            Host.Step();
+            Assert.Equal(("A key!", true, true), (box.TextMesh.text, box.gameObject.activeSelf, box.GetComponent<UnityEngine.Animation>().isPlaying));
+            messages.Show(202);
+            messages.ShowOnce(40);
+            Add<ShowMessage>("Messages2", m => GameScenes.Set(m, "initialMessages", new List<int> { 40 }));
+            Host.Step();
+            Assert.Equal(("Not here.", 1), (box.TextMesh.text, said));
+            messages.ShowGoDownLightCandles();
+            Assert.Equal(("Light the candles.", 2), (box.TextMesh.text, said));
+            Utils.SetBool(SaveKey.S1L4KeyCandlesIsLit.ToString());
+            messages.Show(202);
+            messages.ShowGoDownLightCandles();
+            Assert.Equal("Not here.", box.TextMesh.text);
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
+        public void ShowMessageHelpersReachTheGame()
+        {
+            Chapter();
+            Texts((614, "It roars!"), (70, "Brave"));
+            var gm = GameScenes.GameManager;
+            var sounds = ScriptableObject.CreateInstance<ChapterOneAudioData>();
+            foreach (var sound in new[] { ChapterOneSound.РыкМухоловки, ChapterOneSound.РыкСпрута, ChapterOneSound.ВзрывПетард })
+            {
+                sounds.chapterOneSound.Add(sound, new ChapterSoundStruct { clip = AudioClip.Create(sound.ToString(), 1) });
+            }
+            GameScenes.Set(GameScenes.DataManager, "chapterOneAudioDataContainer", sounds);
+            var achievements = ScriptableObject.CreateInstance<AchievementsData>();
+            achievements.achievements.Add(new AchievementData { titleId = 70, descriptionId = 614 });
+            GameScenes.Set(GameScenes.DataManager, "achievementsData", achievements);
+            var notification = Add<AchievementsNotificationItem>("Notification", n =>
+            {
+                GameScenes.Set(n, "image", GameScenes.Make<Image>("Image", n));
+                GameScenes.Set(n, "titleText", GameScenes.Make<Text>("Title", n));
+                GameScenes.Set(n, "descriptionText", GameScenes.Make<Text>("Description", n));
+            });
+            var shown = notification.gameObject.AddComponent<UnityEngine.Animation>();
+            shown.clip = new AnimationClip { name = "Achievement", length = 3 };
+            GameScenes.Set(GameScenes.Inventory, "achievementsNotificationItem", notification);
+            GameScenes.Set(GameScenes.Inventory, "achievementsAnimation", shown);
+            var fear = 0;
+            EventManager.StartListening(MyEventType.FearFactor.ToString(), () => fear++);
+            var helper = Add<ShowMessage>("Helper", m => m.mainBlock = new GameObject("MainBlock"));
+
+            helper.PlayRoarOfFlytrap();
+            helper.PlayRoarOfSprut();
+            helper.PlayBangSound(true);
+            helper.PlayBangSound(false);
+            Assert.Equal(new[] { "РыкМухоловки", "ВзрывПетард" }, gm.audioSource.Played.Concat(gm.subAudioSource.Played).Select(c => c.name));
+            Assert.Equal((1, "It roars!"), (fear, gm.GetComponentInChildren<MessageBox>().TextMesh.text));
+            helper.UnlockAchievement(0);
+            Assert.Equal((true, "Brave", true), (Utils.AchievementsSaveData[0], notification.GetComponentsInChildren<Text>()[0].text, shown.isPlaying));
+            helper.FullBlock(1f);
+            Assert.True(helper.mainBlock.activeSelf && GameScenes.Inventory.inventoryBlock.activeSelf);
+            helper.GoingDark(true);
+            Host.Run(1.1f);
+            Assert.False(helper.mainBlock.activeSelf || GameScenes.Inventory.inventoryBlock.activeSelf);
+            Assert.Equal(1f, gm.darkScreen.color.a);
+
+            GameManager.CurrentPlayerName = "Anna";
+            System.IO.Directory.CreateDirectory(GameManager.SaveDataPath);
+            helper.PlayMovie();
+            Host.Run(1.2f);
+            Assert.Equal((3, 2), (SceneManager.GetActiveScene().buildIndex, (int)Utils.SceneNo));
+            Assert.True(System.IO.File.Exists(GameManager.SaveDataPath + "Anna.save"));
             Assert.Empty(Host.Errors);
         }
     }
