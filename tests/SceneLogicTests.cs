@@ -20,10 +20,14 @@ namespace Tests
     {
         private readonly List<string> _log = new List<string>();
 
-        /// <summary>The kept objects, then chapter 1 loaded as PlayGame loads it.</summary>
+        /// <summary>The kept objects (their views hidden, as the scene holds them), then chapter 1 loaded as PlayGame loads it.</summary>
         internal static void Chapter()
         {
             GameScenes.BuildKeptObjects();
+            foreach (var view in new Component[] { GameScenes.Inventory.pauseView, GameScenes.GameManager.GetComponentInChildren<OptionsView>() })
+            {
+                (view.GetComponent<CanvasGroup>().alpha, view.GetComponent<CanvasGroup>().blocksRaycasts) = (0, false);
+            }
             Host.Step();
             SceneManager.LoadScene(2);
             Host.Step();
@@ -242,6 +246,52 @@ namespace Tests
             Host.Run(1.2f);
             Assert.Equal((3, 2), (SceneManager.GetActiveScene().buildIndex, (int)Utils.SceneNo));
             Assert.True(System.IO.File.Exists(GameManager.SaveDataPath + "Anna.save"));
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
+        public void DialogueAdvancesOnClicks()
+        {
+            Chapter();
+            Texts((500, "Who is there?"), (501, "Only me."));
+            var anna = GameScenes.Make<Text>("AnnaSpeech");
+            var owl = GameScenes.Make<Text>("OwlSpeech");
+            var dialog = Add<DialogController>("Dialog", d =>
+            {
+                d.dialogs = new[]
+                {
+                    new DialogController.DialogText { speechId = 500, speechPlace = anna, textBg = GameScenes.Make<Image>("AnnaBg") },
+                    new DialogController.DialogText { speechId = 501, speechPlace = owl }
+                };
+                (d.onCompleteEvent, d.block, d.mainBlock, d.bable) = (Log("done"), new GameObject("Block"), new GameObject("MainBlock"), new GameObject("Bable"));
+                (d.dialogCamera, d.dark) = (GameScenes.Make<Camera>("DialogCamera"), GameScenes.Make<Image>("Dark"));
+                d.dialogCamera.enabled = false;
+            });
+            var corner = new Vector3(6, 4, 0);
+            dialog.StartDialog();
+            Host.Run(0.6f);
+            Assert.Equal(("Who is there?", "", true, true), (anna.text, owl.text, dialog.block.activeSelf, dialog.dialogCamera.enabled));
+            ClickAt(corner);
+            Assert.Equal("", owl.text);
+            Host.Run(1.5f);
+            ClickAt(corner);
+            Host.Run(0.3f);
+            Assert.Equal(("Only me.", 0f, 1f), (owl.text, anna.color.a, owl.color.a));
+            Host.Run(1.5f);
+            ClickAt(corner);
+            Host.Run(0.6f);
+            Assert.Equal(("done", false, false, false), (_log.Single(), dialog.block.activeSelf, dialog.dialogCamera.enabled, dialog.enabled));
+
+            var util = Add<DialogUtil>("DialogUtil", u => (u.Text, u.Z) = (anna.transform, -5));
+            owl.transform.position = new Vector3(2, 3, 1);
+            util.TransferText(owl.transform);
+            util.SetZ(owl.transform);
+            Assert.Equal((new Vector3(2, 3, 1), -5f), (anna.transform.position, owl.transform.position.z));
+            util.RestoreZ(owl.transform);
+            var bg = GameScenes.Make<SpriteRenderer>("Bubble");
+            (bg.sortingLayerID, bg.sortingOrder) = (3, 5);
+            var text = Add<TextOnTop>("Speech", t => (t.Text, t.TextBg) = (t.gameObject.AddComponent<MeshRenderer>(), bg)).Text;
+            Assert.Equal((1f, 3, 6), (owl.transform.position.z, text.sortingLayerID, text.sortingOrder));
             Assert.Empty(Host.Errors);
         }
     }
