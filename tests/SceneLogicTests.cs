@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Example;
 using Data;
+using Gameplay.Animation;
+using Gameplay.Animation.Fade;
 using Gameplay.Button;
 using Gameplay.GameText;
 using Gameplay.Logic;
@@ -11,6 +13,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using Spine.Unity;
 using Xunit;
 
 namespace Tests
@@ -292,6 +295,64 @@ namespace Tests
             (bg.sortingLayerID, bg.sortingOrder) = (3, 5);
             var text = Add<TextOnTop>("Speech", t => (t.Text, t.TextBg) = (t.gameObject.AddComponent<MeshRenderer>(), bg)).Text;
             Assert.Equal((1f, 3, 6), (owl.transform.position.z, text.sortingLayerID, text.sortingOrder));
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
+        public void AnimationHelpersPlayWhatTheSceneCalls()
+        {
+            Chapter();
+            var lift = Add<MyAnimation>("Lift", a => (a.EndPosition, a.IsLift, a.OnCompleteAction) = (new Vector2(0, 3), true, Log("lifted")));
+            var mill = Add<MyAnimation>("Mill", a => (a.Translate, a.ConstantRotate, a.Z, a.Duration) = (false, true, 90, 1));
+            var door = Add<SimpleAnimation>("Door", a => (a.EndPosition, a.OnBackwardEvent) = (new Vector3(2, 0, 0), Logs("closed")));
+            var zoom = Add<ScaleAnimation>("Zoom", a => a.EndPosition = new Vector2(1, 1));
+            var cloud = Add<CloudAnimation>("Cloud", c => (c.LeftBorder, c.RightBorder) = (new Vector2(-20, 0), new Vector2(20, 2)));
+            var owl = Add<SimpleSpineAnimControl>("Owl", s =>
+            {
+                s.skeletonAnimation = s.GetComponent<SkeletonAnimation>();
+                s.skeletonAnimation.skeleton.AddSlot("Eyes");
+                s.invisibleSlotsNames = new[] { "Eyes" };
+            }, 0, typeof(SkeletonAnimation));
+            var animator = Add<AnimatorSupport>("Chest", a => a.animator = a.gameObject.AddComponent<Animator>());
+            var events = Add<AnimationStateControl>("Events", a => a.UnityEventList = new List<UnityEvent> { Log("step 0"), Log("step 1") });
+            var glow = Add<FadeTo>("Glow", f => (f.Sprite, f.To) = (f.gameObject.AddComponent<SpriteRenderer>(), 1));
+            glow.Sprite.color = Color.clear;
+            var fly = Add<ItemsAnimation>("ItemsAnimation", a =>
+            {
+                (a.PuzzlePrefab, a.HintPrefab) = (Host.NewPrefab("Puzzle", typeof(SpriteRenderer)), Host.NewPrefab("Petal", typeof(SpriteRenderer)));
+                (a.HintOnClickPrefab, a.ItemOnClickPrefab) = (Host.NewPrefab("HintFx", typeof(ParticleSystem)), Host.NewPrefab("ItemFx", typeof(ParticleSystem)));
+                a.PuzzleTarget = GameScenes.Make<Transform>("PuzzleTarget");
+                a.PuzzleTarget.position = new Vector3(4, -4, 0);
+            });
+            Host.Step();
+            fly.StartMovement(ClickableType.Puzzle, new Vector3(-2, 2, 0));
+            var puzzle = fly.transform.Find("Puzzle(Clone)");
+            lift.PlayAnimation();
+            mill.PlayAnimation();
+            door.MoveForward();
+            zoom.Execute();
+            owl.AnimAfterPlayAnim = "Idle";
+            owl.PlayAnimation("Fly");
+            owl.FadeInInvisibleSlot(0);
+            animator.SetBoolTrue("Open");
+            events.InvokeEvent(1);
+            events.InvokeEvent(2);
+            Assert.Equal(("Fly", 0f, 0f, true), (owl.skeletonAnimation.AnimationName, glow.Sprite.color.a, cloud.transform.localPosition.y, puzzle.gameObject.activeSelf));
+            Host.Run(1.6f);
+            Assert.InRange(lift.transform.localPosition.y, 2.99f, 3);
+            Assert.InRange(mill.transform.eulerAngles.z, 90, 92);
+            Assert.Equal((new Vector3(2, 0, 0), new Vector3(1, 1, 0), Vector3.one), (door.transform.localPosition, zoom.transform.localPosition, zoom.transform.localScale));
+            Assert.Equal(("Idle", 1f, true, 1f), (owl.skeletonAnimation.AnimationName, owl.skeletonAnimation.skeleton.Slots[0].A, animator.animator.GetBool("Open"), glow.Sprite.color.a));
+            lift.PlayAnimation(true);
+            door.MoveBackward(true);
+            zoom.Execute(false);
+            glow.SetToExecute(0.5f);
+            Host.Run(1.2f);
+            Assert.Equal((Vector3.zero, Vector3.zero, Vector3.zero, 0.5f), (lift.transform.localPosition, door.transform.localPosition, zoom.transform.localScale, glow.Sprite.color.a));
+            Assert.Equal(new[] { "step 1", "lifted", "closed True", "lifted" }, _log);
+            Assert.Equal((false, 4f), (puzzle.gameObject.activeSelf, Mathf.Round(puzzle.position.x)));
+            Host.Run(130, 0.5f);
+            Assert.Equal(2f, cloud.transform.localPosition.y);
             Assert.Empty(Host.Errors);
         }
     }
