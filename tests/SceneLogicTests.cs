@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Example;
 using Data;
+using Gameplay;
 using Gameplay.Animation;
 using Gameplay.Animation.Fade;
 using Gameplay.Button;
@@ -353,6 +354,31 @@ namespace Tests
             Assert.Equal((false, 4f), (puzzle.gameObject.activeSelf, Mathf.Round(puzzle.position.x)));
             Host.Run(130, 0.5f);
             Assert.Equal(2f, cloud.transform.localPosition.y);
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
+        public void MagicLineFollowsThePointerUntilItTouches()
+        {
+            Chapter();
+            var line = Add<Drawing>("MagicLine", d => (d.Circle, d.MagicFxPrefab) = (d.transform, Host.NewPrefab("MagicFx", typeof(ParticleSystem))),
+                -6, typeof(Rigidbody2D), typeof(CircleCollider2D));
+            line.transform.position = new Vector3(-6, -3, 0);
+            Add<BoxCollider2D>("Thorns", null, 2).isTrigger = true;
+            var lineRenderer = line.GetComponent<LineRenderer>();
+            Host.Step();
+            line.Go();
+            foreach (var x in new[] { -4, -3, -2.9f, -2, -1, 0, 1, 2, 3 })
+            {
+                Input.mousePosition = Camera.main.WorldToScreenPoint(new Vector3(x, 0, 0));
+                Host.Step();
+            }
+            Assert.Equal((false, 21, Color.red), (Cursor.visible, lineRenderer.positionCount, lineRenderer.startColor));
+            var effects = UnityEngine.Object.FindObjectsOfType<ParticleSystem>().Where(p => p.name == "MagicFx(Clone)").ToList();
+            Assert.Equal(new Vector3(-4, 0, 0), effects[0].transform.position);
+            line.Stop();
+            Assert.Equal((true, 0, Color.white, new Vector3(-6, -3, 0)), (Cursor.visible, lineRenderer.positionCount, lineRenderer.startColor, line.transform.position));
+            Assert.True(effects.Count == 2 && effects.All(p => !p.isPlaying));
             Assert.Empty(Host.Errors);
         }
     }
