@@ -24,9 +24,13 @@ namespace Tests
     {
         private readonly List<string> _log = new List<string>();
 
-        /// <summary>The kept objects (their views hidden, as the scene holds them), then chapter 1 loaded as PlayGame loads it.</summary>
+        /// <summary>
+        /// The kept objects (their views hidden, as the scene holds them), then chapter 1 loaded as PlayGame loads
+        /// it. The ESC handlers of views left open by an earlier test are dropped: the game's reset keeps them.
+        /// </summary>
         internal static void Chapter()
         {
+            GameManager.pressedESC = null;
             GameScenes.BuildKeptObjects();
             foreach (var view in new Component[] { GameScenes.Inventory.pauseView, GameScenes.GameManager.GetComponentInChildren<OptionsView>() })
             {
