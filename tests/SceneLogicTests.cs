@@ -176,7 +176,7 @@ namespace Tests
             Assert.Empty(Host.Errors);
         }
 
-        private static void Texts(params (short, string)[] rows) => GameScenes.Set(GameScenes.DataManager, "translate", GameScenes.Translations(rows));
+        internal static void Texts(params (short, string)[] rows) => GameScenes.Set(GameScenes.DataManager, "translate", GameScenes.Translations(rows));
 
         [Fact]
         public void MessagesShowThroughTheMessageBox()
