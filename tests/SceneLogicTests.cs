@@ -93,6 +93,15 @@ namespace Tests
             Assert.Equal(new[] { "no rope True", "rope False" }, _log);
             Host.Run(0.6f);
             Assert.Equal("door False", _log.Last());
+            var lamp = Add<State>("Lamp", s => (s.InvokeOnAwake, s.TimeBeforeInvoke, s.UnityEvent) = (true, 1, Logs("lamp")));
+            Host.Run(0.5f);
+            lamp.gameObject.SetActive(false);
+            Host.Run(1);
+            lamp.gameObject.SetActive(true);
+            Host.Run(0.4f);
+            Assert.Equal(3, _log.Count);
+            Host.Run(0.2f);
+            Assert.Equal("lamp False", _log.Last());
 
             var changes = 0;
             EventManager.StartListening(MyEventType.StateСhange.ToString(), () => changes++);
@@ -120,7 +129,7 @@ namespace Tests
             Host.Run(59, 0.5f);
             ClickAt(Vector3.zero);
             Host.Run(59, 0.5f);
-            Assert.Equal(new[] { "open False", "open True", "wrong", "runes", "at 2" }, _log.Skip(3));
+            Assert.Equal(new[] { "open False", "open True", "wrong", "runes", "at 2" }, _log.Skip(4));
             Host.Run(2, 0.5f);
             Assert.Equal("idle", _log.Last());
             Assert.Empty(Host.Errors);

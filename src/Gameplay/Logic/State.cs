@@ -82,10 +82,12 @@ namespace Gameplay.Logic
 
         private void OnEnable()
         {
-            // Resumes a delay cut off by disabling, using the time already elapsed.
+            // Resumes a delay cut off by disabling, or takes over the one Awake started, so one wait
+            // runs; _time keeps the time already elapsed.
             if (TimeBeforeInvoke > 0 && _started && !_finished)
             {
-                StartCoroutine(Wait(TimeBeforeInvoke - _time));
+                StopAllCoroutines();
+                StartCoroutine(Wait(TimeBeforeInvoke));
             }
 
             if (KeyList.Length != 0)
