@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Example;
 using Data;
+using Example;
 using Gameplay;
 using Gameplay.Animation;
 using Gameplay.Animation.Fade;
@@ -10,11 +10,11 @@ using Gameplay.Button;
 using Gameplay.GameText;
 using Gameplay.Logic;
 using Gameplay.UI;
+using Spine.Unity;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using Spine.Unity;
 using Xunit;
 
 namespace Tests
@@ -32,9 +32,10 @@ namespace Tests
         {
             GameManager.pressedESC = null;
             GameScenes.BuildKeptObjects();
-            foreach (var view in new Component[] { GameScenes.Inventory.pauseView, GameScenes.GameManager.GetComponentInChildren<OptionsView>() })
+            var views = new Component[] { GameScenes.Inventory.pauseView, GameScenes.GameManager.GetComponentInChildren<OptionsView>() };
+            foreach (var group in views.Select(v => v.GetComponent<CanvasGroup>()))
             {
-                (view.GetComponent<CanvasGroup>().alpha, view.GetComponent<CanvasGroup>().blocksRaycasts) = (0, false);
+                (group.alpha, group.blocksRaycasts) = (0, false);
             }
             Host.Step();
             SceneManager.LoadScene(2);
