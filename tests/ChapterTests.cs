@@ -48,7 +48,6 @@ namespace Tests
             label.gameObject.AddComponent<TextMesh>();
             label.gameObject.AddComponent<MeshRenderer>();
             label.BackPlane = new GameObject("BackPlane");
-            inventory.pauseView.GetComponent<CanvasGroup>().blocksRaycasts = false;
             var flights = inventory.gameObject.AddComponent<ItemsAnimation>();
             flights.HintPrefab = Host.NewPrefab("HintFly", typeof(SpriteRenderer));
             flights.PuzzlePrefab = Host.NewPrefab("PuzzleFly", typeof(SpriteRenderer));

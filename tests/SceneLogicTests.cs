@@ -24,19 +24,10 @@ namespace Tests
     {
         private readonly List<string> _log = new List<string>();
 
-        /// <summary>
-        /// The kept objects (their views hidden, as the scene holds them), then chapter 1 loaded as PlayGame loads
-        /// it. The ESC handlers of views left open by an earlier test are dropped: the game's reset keeps them.
-        /// </summary>
+        /// <summary>The kept objects, then chapter 1 loaded as PlayGame loads it.</summary>
         internal static void Chapter()
         {
-            GameManager.pressedESC = null;
             GameScenes.BuildKeptObjects();
-            var views = new Component[] { GameScenes.Inventory.pauseView, GameScenes.GameManager.GetComponentInChildren<OptionsView>() };
-            foreach (var group in views.Select(v => v.GetComponent<CanvasGroup>()))
-            {
-                (group.alpha, group.blocksRaycasts) = (0, false);
-            }
             Host.Step();
             SceneManager.LoadScene(2);
             Host.Step();
