@@ -201,7 +201,7 @@ namespace Example
             inventory.lockingZone.SetActive(false);
             inventory.ItemLabel = Make<ItemLabel>("ItemLabel", gm);
             inventory.pauseView = Set(Make<PauseView>("PauseView", gm), "pauseView", null);
-            Set(inventory.pauseView, "pauseView", inventory.pauseView.gameObject.AddComponent<CanvasGroup>());
+            Set(inventory.pauseView, "pauseView", Panel("PauseCanvas", inventory.pauseView));
             var options = Make<OptionsView>("OptionsView", gm);
             Set(options, "optionsView", options.gameObject.AddComponent<CanvasGroup>());
             Set(options, "toMenuButton", Button("ToMenuButton", options, options.OnOk).gameObject);
