@@ -19,8 +19,8 @@ namespace Tests
 {
     /// <summary>
     /// The bonus scene: the hub, the mini-game gallery, the artbook, the soundtrack and the wallpapers.
-    /// Mono reads HOME once at start-up, so the copies land in the real user folder: the files are named
-    /// after this test's folder and removed at the end.
+    /// Mono reads HOME once at start-up, so the copies land in the run's home folder (tests/test.runsettings):
+    /// the files are named after this test's folder and removed at the end.
     /// </summary>
     public class BonusTests : World, IDisposable
     {
