@@ -1,0 +1,140 @@
+using System.IO;
+using System.Linq;
+using Example;
+using Gameplay.Animation;
+using Gameplay.Button;
+using Gameplay.Games;
+using Gameplay.Games.GameBarometer;
+using UnityEngine;
+using UnityEngine.Events;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>Mini-games M1-M8, each played in a small game scene built as the chapter scenes hold it.</summary>
+    public class MiniGameTests1 : World
+    {
+        private int _wins;
+        private GameObject _reset;
+
+        /// <summary>
+        /// The mini-game scene: a main camera, the kept objects, the description box prefab, the Reset and Skip
+        /// buttons, a player to save for, and the game's root, still inactive so its fields can be filled first.
+        /// </summary>
+        private T Stage<T>() where T : AbstractGame
+        {
+            GameScenes.Camera();
+            Managers();
+            GameScenes.Set(GameScenes.DataManager, "translate", GameScenes.Translations((700, "Solve it")));
+            Resources.Register("MessageBox4MG", Host.NewPrefab("MessageBox4MG", typeof(TextMesh), typeof(MyAnimation)));
+            _reset = Trigger("Reset", MyEventType.MiniGameReset, -8);
+            Trigger("Skip", MyEventType.MiniGameSkip, 8);
+            GameManager.CurrentPlayerName = "Tester";
+            Directory.CreateDirectory(GameManager.SaveDataPath);
+            var root = new GameObject(typeof(T).Name);
+            root.SetActive(false);
+            var game = root.AddComponent<T>();
+            game.DescriptionId = 700;
+            return game;
+        }
+
+        private static GameObject Trigger(string tag, MyEventType type, float x)
+        {
+            var button = GameScenes.Make<BoxCollider2D>(tag).gameObject;
+            button.transform.position = new Vector3(x, 4.5f);
+            button.AddComponent<ButtonTrigger>().TriggeredType = type;
+            button.tag = tag;
+            return button;
+        }
+
+        /// <summary>Shows the game's root and activates it as the scene's event does; the description is shown.</summary>
+        private void Open(AbstractGame game, UnityEvent winEvent)
+        {
+            winEvent.AddListener(() => _wins++);
+            game.gameObject.SetActive(true);
+            Host.Step();
+            game.Activate(false);
+            Host.Step();
+            Assert.Equal("Solve it", GameObject.FindObjectsOfType<TextMesh>().Single(t => t.gameObject.activeSelf).text);
+            Assert.True(_reset.activeSelf);
+        }
+
+        /// <summary>Won n times, with the buttons hidden and the game saved.</summary>
+        private void Won(int n)
+        {
+            Assert.Equal(n, _wins);
+            Assert.False(_reset.activeSelf);
+            Assert.True(File.Exists(GameManager.SaveDataPath + "Tester.save"));
+            Assert.Empty(Host.Errors);
+        }
+
+        /// <summary>A collider the player clicks, its ButtonEvent wired as the scene wires it.</summary>
+        private static ButtonEvent Clickable(GameObject go, float x, float y, UnityAction onClick, Component parent = null)
+        {
+            if (parent != null)
+            {
+                go.transform.SetParent(parent.transform, false);
+            }
+            go.transform.position = new Vector3(x, y, go.transform.position.z);
+            if (go.GetComponent<Collider2D>() == null)
+            {
+                go.AddComponent<BoxCollider2D>();
+            }
+            var button = go.AddComponent<ButtonEvent>();
+            if (onClick != null)
+            {
+                button.Event.AddListener(onClick);
+            }
+            return button;
+        }
+
+        private static T Child<T>(string name, Component parent, float x = 0, float y = 0) where T : Component
+        {
+            var c = GameScenes.Make<T>(name, parent);
+            c.transform.localPosition = new Vector3(x, y);
+            return c;
+        }
+
+        private static void Wait(float seconds) => Host.Run(seconds);
+
+        [Fact]
+        public void BarometerBallsReachTheirSlotsAndLightTheBoard()
+        {
+            var game = Stage<GameBarometer>();
+            var flask = Child<Flask>("Flask", game);
+            var board = Child<Board>("Board", game);
+            var part = Child<Transform>("Part", board).gameObject;
+            part.SetActive(false);
+            GameScenes.Set(board, "parts", new[] { part });
+            // Slot 0 is the free entry; A, B, C sit in 1, 2, 3 and belong in 3, 1, 2.
+            var balls = new[] { (1, 3), (2, 1), (3, 2) }.Select((b, i) =>
+            {
+                var ball = Child<Ball>("Ball" + i, flask, 0, b.Item1 * 1.652f);
+                GameScenes.Set(GameScenes.Set(GameScenes.Set(ball, "startPositionId", b.Item1), "targetPositionId", b.Item2), "type", i);
+                Clickable(ball.gameObject, 0, b.Item1 * 1.652f, () => flask.SelectBall(i));
+                return ball;
+            }).ToArray();
+            GameScenes.Set(flask, "balls", balls);
+            GameScenes.Set(game, "flasks", new[] { flask });
+            GameScenes.Set(game, "boards", new[] { board });
+            Open(game, game.winEvent);
+
+            // A click while a ball flies is refused: the colliders are off.
+            Click(balls[2]);
+            Click(balls[0]);
+            Wait(1.5f);
+            Assert.Equal(new[] { 2, 3, 1 }, balls.Select(b => b.currentPositionId));
+            Click(_reset.transform);
+            Wait(0.1f);
+            Assert.Equal(new[] { 1, 2, 3 }, balls.Select(b => b.currentPositionId));
+            Click(balls[2]);
+            Wait(1.5f);
+            Assert.Equal(0, _wins);
+            Click(balls[1]);
+            Wait(1.5f);
+            Assert.Equal(new[] { 3, 1, 2 }, balls.Select(b => b.currentPositionId));
+            Assert.True(part.activeSelf);
+            Won(1);
+        }
+    }
+}
