@@ -5,6 +5,8 @@ using Gameplay.Animation;
 using Gameplay.Button;
 using Gameplay.Games;
 using Gameplay.Games.GameBarometer;
+using Gameplay.Games.GameBean;
+using Gameplay.Games.Util;
 using UnityEngine;
 using UnityEngine.Events;
 using Xunit;
@@ -134,6 +136,63 @@ namespace Tests
             Wait(1.5f);
             Assert.Equal(new[] { 3, 1, 2 }, balls.Select(b => b.currentPositionId));
             Assert.True(part.activeSelf);
+            Won(1);
+        }
+
+        [Fact]
+        public void BeanSwapsTurnTheBoardAndTheBallReachesTheWater()
+        {
+            var game = Stage<GameBean>();
+            game.area = Child<Transform>("Area", game);
+            game.ball2 = Child<Rigidbody2D>("Ball", game, 0, 2).transform;
+            game.ball2.gameObject.AddComponent<CircleCollider2D>();
+            game.bezierCenter = Child<Transform>("Center", game, 0, 3);
+            var bowls = Enumerable.Range(0, 4).Select(i => GameScenes.Set(Child<Rigidbody2D>("Bowl" + i, game, i * 2 - 3)
+                .gameObject.AddComponent<Bowl>(), "magCoeff", 10f)).ToArray();
+            GameScenes.Set(game, "bowls", bowls);
+            GameScenes.Set(game, "libras", new[] { Child<Libra>("Libra", game.area) });
+            // Acorns 4, 1, 3, 2 stand in places 1 to 4; the first two places weigh 5, the level board.
+            var start = new[] { 1, 3, 2, 0 };
+            var acorns = start.Select((place, i) =>
+            {
+                var acorn = Child<Acorn>("Acorn" + i, game, place * 2 - 3);
+                GameScenes.Set(GameScenes.Set(GameScenes.Set(acorn, "startPosition", place), "index", i), "acornPositions", bowls.Select(b => b.transform).ToList());
+                acorn.CurrentPositionId = place + 1;
+                Clickable(acorn.gameObject, place * 2 - 3, 0, () => game.SelectedAcorn(acorn));
+                return acorn;
+            }).ToArray();
+            game.acorns = acorns.Select(a => a.gameObject).ToArray();
+            game.acornsNodes = new[] { 3, 0, 2, 1 }.Select(i => game.acorns[i]).ToArray();
+            var water = Child<BoxCollider2D>("Water", game, 0, -4);
+            water.isTrigger = true;
+            var trigger = water.gameObject.AddComponent<OnTriggerEvent>();
+            trigger.Trigger = game.ball2.gameObject;
+            trigger.OnTrigEvent.AddListener(game.CheckWin);
+            Open(game, game.winEvent);
+
+            // Choosing the same acorn again only drops the choice.
+            Click(acorns[0]);
+            Assert.Equal(1.2f, acorns[0].transform.localScale.x, 3);
+            Click(acorns[0]);
+            Assert.Equal(1f, acorns[0].transform.localScale.x, 3);
+            void Swap()
+            {
+                Click(acorns[0]);
+                Click(acorns[2]);
+                Wait(7.5f);
+                Assert.Equal(180f, game.area.eulerAngles.z, 1);
+                Assert.Equal(3, acorns[0].CurrentPositionId);
+                Assert.Equal(bowls[2].transform.position, acorns[0].transform.position);
+            }
+            Swap();
+            Click(_reset.transform);
+            Assert.Equal(0f, game.area.eulerAngles.z, 1);
+            Assert.Equal(2, acorns[0].CurrentPositionId);
+            Assert.Same(game.acorns[3], game.acornsNodes[0]);
+            Swap();
+            Assert.Equal(0, _wins);
+            game.ball2.position = water.transform.position;
+            Host.Step();
             Won(1);
         }
     }

@@ -234,6 +234,7 @@ namespace Gameplay.Games.GameBean
 		private void FullStop()
 		{
 			area.localRotation = Quaternion.identity;
+			_currentRotation = 0;
 			ball2.GetComponent<Rigidbody2D>().velocity = Vector2.zero;
 			ball2.GetComponent<Rigidbody2D>().angularVelocity = 0f;
 		}
