@@ -50,12 +50,12 @@ namespace Tests
         }
 
         /// <summary>Shows the game's root and activates it as the scene's event does; the description is shown.</summary>
-        private void Open(AbstractGame game, UnityEvent winEvent)
+        private void Open(AbstractGame game, UnityEvent winEvent, UnityAction activate = null)
         {
             winEvent.AddListener(() => _wins++);
             game.gameObject.SetActive(true);
             Host.Step();
-            game.Activate(false);
+            (activate ?? (() => game.Activate(false)))();
             Host.Step();
             Assert.Equal("Solve it", GameObject.FindObjectsOfType<TextMesh>().Single(t => t.gameObject.activeSelf).text);
             Assert.True(_reset.activeSelf);
@@ -193,6 +193,108 @@ namespace Tests
             Assert.Equal(0, _wins);
             game.ball2.position = water.transform.position;
             Host.Step();
+            Won(1);
+        }
+
+        [Fact]
+        public void BriksRowsAndColumnsSlideIntoOrder()
+        {
+            var game = Stage<GameBriks>();
+            var tiles = Enumerable.Range(1, 4).Select(n => Child<SpriteRenderer>(n.ToString(), game).transform).ToArray();
+            game.ObjectRow = new[] { new[] { tiles[2], tiles[0] }, new[] { tiles[1], tiles[3] } }
+                .Select(r => new ElementsRepository.Transforms { Transform = r }).ToArray();
+            game.NodePositionRow = new[] { 1, -1 }.Select(y => new ElementsRepository.Vectors { Vector = new[] { new Vector2(-1, y), new Vector2(1, y) } }).ToArray();
+            var up = Clickable(new GameObject("Up1"), -1, 3, () => game.MoveColumn(1, true), game);
+            var left = Clickable(new GameObject("Left1"), -3, 1, () => game.MoveRow(1, true), game);
+            Open(game, game.WinEvent);
+
+            // A click while tiles slide is refused; misplaced tiles turn grey.
+            Click(up);
+            Click(left);
+            Wait(1);
+            Assert.Equal(new[] { "2", "1", "3", "4" }, game.ObjectRow.SelectMany(r => r.Transform).Select(t => t.name));
+            Assert.Equal(0.7f, tiles[0].GetComponent<SpriteRenderer>().color.r, 3);
+            Assert.Equal(new Vector3(-1, -1), tiles[2].localPosition);
+            Click(_reset.transform);
+            Assert.Equal(new[] { "3", "1", "2", "4" }, game.ObjectRow.SelectMany(r => r.Transform).Select(t => t.name));
+            Assert.Equal(new Vector3(-1, 1), tiles[2].localPosition);
+            Click(up);
+            Wait(1);
+            Click(left);
+            Wait(1);
+            Assert.Equal(new Vector3(1, 1), tiles[1].localPosition);
+            Assert.Equal(1f, tiles[0].GetComponent<SpriteRenderer>().color.r, 3);
+            Won(1);
+        }
+
+        [Fact]
+        public void DoorFrogsAndMosquitoesChangeSides()
+        {
+            var game = Stage<GameDoor>();
+            // Six mosquitoes on nodes 0-5, six frogs on 11-16; node i links to 11+i and to the spare node 6.
+            game.nodeList = Enumerable.Range(0, 17).Select(i =>
+            {
+                var node = Child<GameNode>("Node" + i, game);
+                Clickable(node.gameObject, i - 8, -2, () => game.SwapPieces(node), game);
+                node.gameObject.SetActive(false);
+                node.occupied = i < 6 || i > 10;
+                return node;
+            }).ToArray();
+            var nodes = game.nodeList;
+            nodes[6].pathList = nodes.Where(n => n.occupied).ToArray();
+            for (var i = 0; i < 6; i++)
+            {
+                nodes[i].pathList = new[] { nodes[11 + i], nodes[6] };
+                nodes[11 + i].pathList = new[] { nodes[i], nodes[6] };
+            }
+            GameObject Piece(string name)
+            {
+                var prefab = Host.NewPrefab(name, typeof(GamePiece), typeof(BoxCollider2D), typeof(ButtonEvent));
+                var piece = prefab.GetComponent<GamePiece>();
+                piece.boxCollider = prefab.GetComponent<BoxCollider2D>();
+                piece.pieceImage = GameScenes.Make<Transform>("Image", prefab.transform).gameObject.AddComponent<SpriteRenderer>();
+                piece.shadowImage = GameScenes.Make<Transform>("Shadow", prefab.transform).gameObject.AddComponent<SpriteRenderer>();
+                return prefab;
+            }
+            game.mosquitoPrefab = Piece("Mosquito");
+            game.frogPrefab = Piece("Frog");
+            // The pieces' clicks are wired on each copy, as the prefab's own listener is in the game.
+            GamePiece At(int node)
+            {
+                var pieces = game.GetComponentsInChildren<GamePiece>();
+                foreach (var p in pieces.Where(p => p.CurrentNodeIndex == node))
+                {
+                    p.GetComponent<ButtonEvent>().Event.RemoveAllListeners();
+                    p.GetComponent<ButtonEvent>().Event.AddListener(p.Selected);
+                }
+                return pieces.Single(p => p.CurrentNodeIndex == node);
+            }
+            void Move(int from, int to)
+            {
+                Click(At(from));
+                Click(nodes[to]);
+                Wait(0.6f);
+            }
+            Open(game, game.winEvent, game.SetUpFrogs);
+            Assert.True(Utils.GetBool(SaveKey.S2L1Key01MgDoorFrogsSetUp.ToString()));
+
+            // Only free nodes are offered: the frog's node next to the mosquito is not.
+            Click(At(0));
+            Assert.Equal(new[] { nodes[6] }, nodes.Where(n => n.gameObject.activeSelf));
+            Click(At(0));
+            Assert.DoesNotContain(nodes, n => n.gameObject.activeSelf);
+            Move(11, 6);
+            Assert.True(nodes[6].occupied && !nodes[11].occupied);
+            Click(_reset.transform);
+            Assert.True(nodes[11].occupied && !nodes[6].occupied);
+            for (var i = 0; i < 6; i++)
+            {
+                Assert.Equal(0, _wins);
+                Move(11 + i, 6);
+                Move(i, 11 + i);
+                Move(6, i);
+            }
+            Assert.True(At(11).PieceType && !At(0).PieceType);
             Won(1);
         }
     }
