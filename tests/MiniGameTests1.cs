@@ -297,5 +297,32 @@ namespace Tests
             Assert.True(At(11).PieceType && !At(0).PieceType);
             Won(1);
         }
+
+        [Fact]
+        public void DreamCatcherSegmentsTurnThePiecesHome()
+        {
+            var game = Stage<GameDreamCatcher>();
+            game.gameElementsList = Enumerable.Range(0, 11).Select(p => Child<SpriteRenderer>("Piece" + p, game, p - 5, 2)).ToArray();
+            var segments = Enumerable.Range(1, 10).Select(n => Clickable(new GameObject("Segment" + n), n - 5.5f, -4, () => game.SwitchSegment(n), game)).ToArray();
+            Random.InitState(2032);
+            Open(game, game.winEvent);
+            // Reset draws the pieces anew; from this seed's draw five turns solve it.
+            Click(_reset.transform);
+
+            // A turn is refused while the last one runs.
+            Click(segments[3]);
+            Click(segments[9]);
+            Wait(1);
+            Assert.Equal(Color.gray, game.gameElementsList[0].color);
+            foreach (var n in new[] { 10, 8, 1, 3 })
+            {
+                Assert.Equal(0, _wins);
+                Click(segments[n - 1]);
+                Wait(1);
+            }
+            Assert.Equal(Enumerable.Range(0, 11).Select(p => new Vector2(p - 5, 2)), game.gameElementsList.Select(e => (Vector2)e.transform.localPosition));
+            Assert.Equal(Color.white, game.gameElementsList[0].color);
+            Won(1);
+        }
     }
 }
