@@ -324,5 +324,48 @@ namespace Tests
             Assert.Equal(Color.white, game.gameElementsList[0].color);
             Won(1);
         }
+
+        [Fact]
+        public void FlasksRowsTurnIntoOrderThroughTheSharedSlots()
+        {
+            var game = Stage<GameFlasks>();
+            var flasks = Enumerable.Range(1, 14).ToDictionary(n => n, n =>
+            {
+                var flask = Child<SpriteRenderer>(n.ToString(), game);
+                Child<SpriteRenderer>("Marker", flask);
+                return flask.transform;
+            });
+            ElementsRepository.Transforms[] Rows(params int[][] rows) =>
+                rows.Select(r => new ElementsRepository.Transforms { Transform = r.Select(n => flasks[n]).ToArray() }).ToArray();
+            // Rows 1-2 share the slot of flask 1, rows 3-4 that of flask 8; rows 1 and 4 start turned once.
+            game.ObjectRow = Rows(new[] { 4, 1, 2, 3 }, new[] { 4, 5, 6, 7 }, new[] { 14, 9, 10, 11 }, new[] { 14, 8, 12, 13 });
+            game.FinalObjectRow = Rows(new[] { 1, 2, 3, 4 }, new[] { 1, 5, 6, 7 }, new[] { 8, 9, 10, 11 }, new[] { 8, 12, 13, 14 });
+            game.NodePositionRow = Enumerable.Range(0, 4).Select(r => new ElementsRepository.Vectors
+            {
+                Vector = Enumerable.Range(0, 4).Select(c => c == 0 ? new Vector2(-4, r < 2 ? 2 : -2) : new Vector2(c * 1.5f - 4, 3 - r * 2)).ToArray()
+            }).ToArray();
+            var arrows = Enumerable.Range(1, 4).Select(r => Clickable(new GameObject("Row" + r), 4, 5 - r * 2, () => game.Move(r), game)).ToArray();
+            string Names() => string.Join(" ", game.ObjectRow.SelectMany(r => r.Transform).Select(t => t.name));
+            Open(game, game.WinEvent);
+            Assert.Equal(0f, flasks[1].GetChild(0).GetComponent<SpriteRenderer>().color.a);
+
+            // A click while flasks swing is refused.
+            Click(arrows[0]);
+            Click(arrows[0]);
+            Wait(1);
+            Assert.Equal("3 4 1 2 3 5 6 7 14 9 10 11 14 8 12 13", Names());
+            Assert.True(Vector3.Distance(new Vector3(-4, 2), flasks[3].localPosition) < 1e-3f);
+            Click(_reset.transform);
+            Assert.Equal("4 1 2 3 4 5 6 7 14 9 10 11 14 8 12 13", Names());
+            foreach (var r in new[] { 0, 0, 0, 3, 3, 3 })
+            {
+                Assert.Equal(0, _wins);
+                Click(arrows[r]);
+                Wait(0.6f);
+            }
+            Assert.Equal("1 2 3 4 1 5 6 7 8 9 10 11 8 12 13 14", Names());
+            Assert.Equal(1f, flasks[1].GetChild(0).GetComponent<SpriteRenderer>().color.a);
+            Won(1);
+        }
     }
 }
