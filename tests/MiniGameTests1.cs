@@ -6,6 +6,7 @@ using Gameplay.Button;
 using Gameplay.Games;
 using Gameplay.Games.GameBarometer;
 using Gameplay.Games.GameBean;
+using Gameplay.Games.GameGramophone;
 using Gameplay.Games.Util;
 using UnityEngine;
 using UnityEngine.Events;
@@ -365,6 +366,60 @@ namespace Tests
             }
             Assert.Equal("1 2 3 4 1 5 6 7 8 9 10 11 8 12 13 14", Names());
             Assert.Equal(1f, flasks[1].GetChild(0).GetComponent<SpriteRenderer>().color.a);
+            Won(1);
+        }
+
+        [Fact]
+        public void GramophoneMiceCarryDisksWhileTheCircleTurns()
+        {
+            var game = Stage<GameGramophone>();
+            var circle = Child<Transform>("Circle", game);
+            GameScenes.Set(game, "disksCircle", circle.gameObject);
+            // Disks A, B, C stand on places 1, 2, 3 of the circle; B and C belong swapped.
+            var disks = new[] { (1, 1), (2, 3), (3, 2) }.Select((d, i) => GameScenes.Set(GameScenes.Set(
+                Child<Disk>("Disk" + i, circle, d.Item1, 0), "startPositionId", d.Item1), "targetPositionId", d.Item2)).ToArray();
+            GameScenes.Set(game, "disks", disks);
+            var buttons = new[] { false, true }.Select(toRight =>
+                Clickable(new GameObject(toRight ? "Right" : "Left"), toRight ? 5 : -5, -3, () => game.RotateDisksCircle(toRight), game)).ToArray();
+            GameScenes.Set(game, "gameButtons", buttons);
+            Mouse NewMouse(string name, int place, UnityAction onClick)
+            {
+                var mouse = Child<Mouse>(name, game, -5, place);
+                GameScenes.Set(mouse, "firstState", Child<Transform>("Idle", mouse).gameObject);
+                GameScenes.Set(mouse, "secondState", Child<Transform>("Carrying", mouse).gameObject);
+                mouse.takingPosition = new Vector3(-3, place);
+                Clickable(mouse.gameObject, -5, place, onClick);
+                GameScenes.Set(game, place == 1 ? "firstMousePositionId" : "secondMousePositionId", place);
+                GameScenes.Set(game, place == 1 ? "firstMouse" : "secondMouse", mouse);
+                return mouse;
+            }
+            var first = NewMouse("FirstMouse", 1, game.FirstMouseActivation);
+            var second = NewMouse("SecondMouse", 2, game.SecondMouseActivation);
+            var right = buttons[1];
+            void Play(Component c)
+            {
+                Assert.Equal(0, _wins);
+                Click(c);
+                Wait(1.2f);
+            }
+            Open(game, game.winEvent);
+
+            Play(first);
+            Assert.Same(disks[0], first.takenDisk);
+            Click(_reset.transform);
+            Assert.True(first.isEmpty && !disks[0].isTaken);
+            Assert.Same(circle, disks[0].transform.parent);
+            Play(first);
+            Play(second);
+            Play(right);
+            // Disk C now stands on the first mouse's place, so it can't put A down.
+            Play(first);
+            Assert.Same(disks[0], first.takenDisk);
+            Play(second);
+            Play(right);
+            Play(first);
+            Assert.True(first.isEmpty && second.isEmpty);
+            Assert.Equal(new[] { true, true, true }, disks.Select(d => d.CheckWinPosition()));
             Won(1);
         }
     }
