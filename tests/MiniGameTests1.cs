@@ -422,5 +422,73 @@ namespace Tests
             Assert.Equal(new[] { true, true, true }, disks.Select(d => d.CheckWinPosition()));
             Won(1);
         }
+
+        [Fact]
+        public void HatchValvesTurnTheAreaAndTheFreedBallRollsOut()
+        {
+            var game = Stage<GameHatch>();
+            var ball = Child<Rigidbody2D>("Ball", game, 0, 1);
+            ball.constraints = RigidbodyConstraints2D.FreezeAll;
+            ball.gameObject.AddComponent<CircleCollider2D>();
+            game.Ball = ball.transform;
+            var area = Child<MyAnimation>("Area", game);
+            area.Translate = false;
+            area.RotateBy = true;
+            area.Duration = 2;
+            area.OnCompleteAction.AddListener(game.EnableColliders);
+            game.Area = area.transform;
+            game.RotationEvent1.AddListener(() => area.RotateByValue(90));
+            game.RotationEvent2.AddListener(() => area.RotateByValue(-90));
+            int stops = 0, resets = 0;
+            game.StopEvent.AddListener(() => stops++);
+            game.ResetEvent.AddListener(() => resets++);
+            game.Valve1 = Child<CircleCollider2D>("Valve1", game);
+            game.Valve2 = Child<CircleCollider2D>("Valve2", game);
+            // A valve's click asks for a turn and shuts both valves until the area has settled.
+            Clickable(game.Valve1.gameObject, -2, -3, () =>
+            {
+                game.IncRotation(1);
+                game.Valve1.enabled = game.Valve2.enabled = false;
+                game.CheckRotation();
+            });
+            var exit = Child<BoxCollider2D>("Exit", game, 6);
+            exit.isTrigger = true;
+            var trigger = exit.gameObject.AddComponent<OnTriggerEvent>();
+            trigger.Trigger = ball.gameObject;
+            trigger.OnTrigEvent.AddListener(game.CheckWin);
+            Open(game, game.WinEvent);
+
+            void Turn()
+            {
+                Click(game.Valve1);
+                Wait(1);
+                Assert.False(game.Valve1.enabled);
+                Wait(1.5f);
+                Assert.True(game.Valve1.enabled && game.Valve2.enabled);
+                Assert.Equal(270f, game.Area.eulerAngles.z, 1);
+            }
+            Turn();
+            Click(_reset.transform);
+            Assert.Equal(1, resets);
+            Assert.Equal(0f, game.Area.eulerAngles.z, 1);
+            Turn();
+            Assert.Equal(2, stops);
+            game.Hit();
+            game.BallGo();
+            Assert.Equal(RigidbodyConstraints2D.None, ball.constraints);
+            Assert.Equal(new Vector2(2, 0), ball.velocity);
+            // Once hit, the valves stay shut.
+            game.EnableColliders();
+            Assert.False(game.Valve1.enabled);
+            Assert.Equal(0, _wins);
+            ball.transform.position = exit.transform.position;
+            Host.Step();
+            Won(1);
+            ball.transform.position = Vector3.zero;
+            Host.Step();
+            ball.transform.position = exit.transform.position;
+            Host.Step();
+            Assert.Equal(1, _wins);
+        }
     }
 }
