@@ -60,8 +60,6 @@ namespace UnityEngine
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX;
-        public bool flipY;
         internal override Vector3 lossySize => sprite == null ? Vector3.zero : Vector3.Scale(transform.lossyScale, sprite.bounds.size);
     }
 
@@ -78,9 +76,6 @@ namespace UnityEngine
         private Vector3[] _positions = new Vector3[0];
         public Color startColor = Color.white;
         public Color endColor = Color.white;
-        public float startWidth = 1;
-        public float endWidth = 1;
-        public bool useWorldSpace = true;
 
         public int positionCount
         {
@@ -104,33 +99,16 @@ namespace UnityEngine
         }
     }
 
-    public enum TextAnchor
-    {
-        UpperLeft,
-        UpperCenter,
-        UpperRight,
-        MiddleLeft,
-        MiddleCenter,
-        MiddleRight,
-        LowerLeft,
-        LowerCenter,
-        LowerRight
-    }
-
     public class TextMesh : Component
     {
         public string text = "";
         public Color color = Color.white;
-        public int fontSize;
-        public float characterSize = 1;
-        public TextAnchor anchor;
     }
 
     public class Light : Behaviour
     {
         public float intensity = 1;
         public Color color = Color.white;
-        public float range = 10;
     }
 
     public class CanvasGroup : Component
@@ -149,14 +127,12 @@ namespace UnityEngine
 
     public enum TextureFormat
     {
-        RGB24 = 3,
-        RGBA32 = 4
+        RGB24 = 3
     }
 
     public enum FilterMode
     {
-        Point,
-        Bilinear,
+        Bilinear = 1,
         Trilinear
     }
 
@@ -233,7 +209,6 @@ namespace UnityEngine
         public float volume = 1;
         public bool mute;
         public bool loop;
-        public bool playOnAwake;
         [NonSerialized] private float _startTime = float.NaN;
 
         /// <summary>Host: the clips played, in order (Play and PlayOneShot).</summary>
@@ -384,7 +359,6 @@ namespace UnityEngine
         public Vector2 velocity;
         public float angularVelocity;
         public bool isKinematic;
-        public float gravityScale = 1;
         public RigidbodyConstraints2D constraints;
 
         /// <summary>Host: the forces added, in order.</summary>

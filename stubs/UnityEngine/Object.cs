@@ -315,12 +315,6 @@ namespace UnityEngine
         }
     }
 
-    public enum Space
-    {
-        World,
-        Self
-    }
-
     public class Transform : Component, IEnumerable
     {
         [NonSerialized] internal readonly List<Transform> children = new List<Transform>();
@@ -404,7 +398,6 @@ namespace UnityEngine
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
-        public int GetSiblingIndex() => _parent == null ? 0 : _parent.children.IndexOf(this);
 
         public Vector3 TransformPoint(Vector3 point) => position + rotation * Vector3.Scale(lossyScale, point);
 
@@ -448,25 +441,17 @@ namespace UnityEngine
             }
         }
 
-        public void Translate(Vector3 translation, Space relativeTo = Space.Self)
+        /// <summary>Moves along the object's own axes.</summary>
+        public void Translate(Vector3 translation)
         {
-            position += relativeTo == Space.World ? translation : rotation * translation;
+            position += rotation * translation;
         }
 
-        public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
+        /// <summary>Turns about the object's own axes, by degrees.</summary>
+        public void Rotate(float xAngle, float yAngle, float zAngle)
         {
-            var turn = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self)
-            {
-                _localRotation = _localRotation * turn;
-            }
-            else
-            {
-                rotation = turn * rotation;
-            }
+            _localRotation = _localRotation * Quaternion.Euler(xAngle, yAngle, zAngle);
         }
-
-        public void Rotate(float xAngle, float yAngle, float zAngle) => Rotate(new Vector3(xAngle, yAngle, zAngle));
 
         /// <summary>
         /// Finds a child by name, or a descendant by a path of names separated by '/'.
@@ -488,12 +473,6 @@ namespace UnityEngine
 
     public class RectTransform : Transform
     {
-        public Vector2 anchoredPosition
-        {
-            get => localPosition;
-            set => localPosition = new Vector3(value.x, value.y, localPosition.z);
-        }
-
         public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
         public Rect rect => new Rect(-sizeDelta.x / 2, -sizeDelta.y / 2, sizeDelta.x, sizeDelta.y);
     }

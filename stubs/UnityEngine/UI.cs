@@ -90,11 +90,11 @@ namespace UnityEngine.EventSystems
 
         public static EventSystem current => _current != null ? _current : _current = FindObjectOfType<EventSystem>();
 
-        public GameObject currentSelectedGameObject { get; private set; }
+        private GameObject _selected;
 
         public void SetSelectedGameObject(GameObject selected)
         {
-            currentSelectedGameObject = selected;
+            _selected = selected;
         }
     }
 
@@ -105,34 +105,27 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData
     {
-        public Vector2 position;
-        public int clickCount = 1;
-
         public PointerEventData(EventSystem eventSystem)
         {
         }
     }
 
-    public interface IEventSystemHandler
-    {
-    }
-
-    public interface IBeginDragHandler : IEventSystemHandler
+    public interface IBeginDragHandler
     {
         void OnBeginDrag(PointerEventData eventData);
     }
 
-    public interface IDragHandler : IEventSystemHandler
+    public interface IDragHandler
     {
         void OnDrag(PointerEventData eventData);
     }
 
-    public interface IEndDragHandler : IEventSystemHandler
+    public interface IEndDragHandler
     {
         void OnEndDrag(PointerEventData eventData);
     }
 
-    public interface IPointerClickHandler : IEventSystemHandler
+    public interface IPointerClickHandler
     {
         void OnPointerClick(PointerEventData eventData);
     }
@@ -147,11 +140,7 @@ namespace UnityEngine.UI
         public RectTransform rectTransform => transform as RectTransform;
     }
 
-    public class MaskableGraphic : Graphic
-    {
-    }
-
-    public class Image : MaskableGraphic
+    public class Image : Graphic
     {
         public Sprite sprite;
 
@@ -167,10 +156,9 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Text : MaskableGraphic
+    public class Text : Graphic
     {
         public string text = "";
-        public int fontSize = 14;
     }
 
     public class Selectable : UIBehaviour
@@ -241,12 +229,6 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable
     {
-        [Serializable]
-        public class OnChangeEvent : Events.UnityEvent<string>
-        {
-        }
-
-        public OnChangeEvent onValueChanged = new OnChangeEvent();
         public Text textComponent;
         private string _text = "";
 
@@ -260,7 +242,6 @@ namespace UnityEngine.UI
                 {
                     textComponent.text = _text;
                 }
-                onValueChanged.Invoke(_text);
             }
         }
     }
