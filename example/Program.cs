@@ -37,7 +37,7 @@ namespace Example
                     case "type":
                         GameObject.Find(words[1]).GetComponent<InputField>().text = words.Length > 2 ? words[2] : "";
                         break;
-                    case "key":
+                    case "key" when words.Length > 1 && words[1] == "escape":
                         Input.PressKey(KeyCode.Escape);
                         break;
                     case "wait":
