@@ -23,6 +23,21 @@ public class Dragonfly : MonoBehaviour{
     }
 
     /// <summary>
+    /// Flies to the target at _moveSpeed, rests there for _restTime, then picks the next one.
+    /// </summary>
+    void Update(){
+        var target = new Vector3(_pos.x, _pos.y, transform.position.z);
+        transform.position = Vector3.MoveTowards(transform.position, target, _moveSpeed * Time.deltaTime);
+        if (transform.position != target) return;
+
+        _tChange += Time.deltaTime;
+        if (_tChange < _restTime) return;
+
+        _tChange = 0;
+        Move();
+    }
+
+    /// <summary>
     /// Picks a random target inside the box around the start position.
     /// </summary>
     void Move(){

@@ -424,6 +424,9 @@ namespace Tests
             var opener = door.gameObject.AddComponent<AnimationController>();
             opener.delay = 0.5f;
             var fx = GameScenes.Make<ParticleSystem>("Sparks").gameObject.AddComponent<FxController>();
+            var dragonfly = GameScenes.Make<Dragonfly>("Dragonfly");
+            dragonfly.transform.position = new Vector3(3, 3, 0);
+            var seen = new HashSet<Vector3>();
             MoveMouse(new Vector3(5, 0, 0));
             Assert.Equal(0.02f, eye.transform.localPosition.x, 3);
             Assert.Equal(0, light.GetComponent<Light>().intensity, 1);
@@ -433,8 +436,12 @@ namespace Tests
             Assert.Equal(eye.transform.position.x, fx.transform.position.x);
             Host.Run(1);
             Assert.True(door.IsPlaying("Open"));
-            Host.Run(1);
+            for (var i = 0; i < 60; i++, Host.Step())
+            {
+                seen.Add(dragonfly.transform.position);
+            }
             Assert.Equal(1, lit);
+            Assert.True(seen.Count > 10 && seen.All(p => Mathf.Abs(p.x - 3) <= 0.2f && Mathf.Abs(p.y - 3) <= 0.2f));
             Assert.InRange(light.GetComponent<Light>().intensity, 2.5f, 7.5f);
             GameScenes.Make<DemoScriptZoomPanCamera>("Zoom").OrthographicCameraOptionChanged(false);
             Assert.False(Camera.main.orthographic);
