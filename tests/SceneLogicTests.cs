@@ -353,7 +353,9 @@ namespace Tests
             door.MoveBackward(true);
             zoom.Execute(false);
             glow.SetToExecute(0.5f);
-            Host.Run(1.2f);
+            Host.Run(0.1f);
+            Assert.InRange(zoom.transform.localScale.x, 0.5f, 1);
+            Host.Run(1.1f);
             Assert.Equal((Vector3.zero, Vector3.zero, Vector3.zero, 0.5f), (lift.transform.localPosition, door.transform.localPosition, zoom.transform.localScale, glow.Sprite.color.a));
             Assert.Equal(new[] { "step 1", "lifted", "closed True", "lifted" }, _log);
             Assert.Equal((false, 4f), (puzzle.gameObject.activeSelf, Mathf.Round(puzzle.position.x)));

@@ -32,7 +32,7 @@ namespace Gameplay.Animation
         {
             while (_time <= 1f)
             {
-                Utils.SubAnimation(gameObject, StartPosition, EndPosition, _time);
+                Utils.SubAnimation(gameObject, StartPosition, EndPosition, _time, isReverseAnim: true);
 
                 _time += Time.deltaTime * 2;
                 yield return null;
