@@ -18,7 +18,7 @@ namespace Tests
     public class MiniGameTests1 : World
     {
         private int _wins;
-        private GameObject _reset;
+        private ButtonTrigger _reset;
 
         /// <summary>
         /// The mini-game scene: a main camera, the kept objects, the description box prefab, the Reset and Skip
@@ -26,28 +26,13 @@ namespace Tests
         /// </summary>
         private T Stage<T>() where T : AbstractGame
         {
-            GameScenes.Camera();
-            Managers();
+            _reset = MiniGameStage(new Vector3(-8, 4.5f), new Vector3(8, 4.5f)).reset;
             GameScenes.Set(GameScenes.DataManager, "translate", GameScenes.Translations((700, "Solve it")));
-            Resources.Register("MessageBox4MG", Host.NewPrefab("MessageBox4MG", typeof(TextMesh), typeof(MyAnimation)));
-            _reset = Trigger("Reset", MyEventType.MiniGameReset, -8);
-            Trigger("Skip", MyEventType.MiniGameSkip, 8);
-            GameManager.CurrentPlayerName = "Tester";
-            Directory.CreateDirectory(GameManager.SaveDataPath);
             var root = new GameObject(typeof(T).Name);
             root.SetActive(false);
             var game = root.AddComponent<T>();
             game.DescriptionId = 700;
             return game;
-        }
-
-        private static GameObject Trigger(string tag, MyEventType type, float x)
-        {
-            var button = GameScenes.Make<BoxCollider2D>(tag).gameObject;
-            button.transform.position = new Vector3(x, 4.5f);
-            button.AddComponent<ButtonTrigger>().TriggeredType = type;
-            button.tag = tag;
-            return button;
         }
 
         /// <summary>Shows the game's root and activates it as the scene's event does; the description is shown.</summary>
@@ -59,14 +44,14 @@ namespace Tests
             (activate ?? (() => game.Activate(false)))();
             Host.Step();
             Assert.Equal("Solve it", GameObject.FindObjectsOfType<TextMesh>().Single(t => t.gameObject.activeSelf).text);
-            Assert.True(_reset.activeSelf);
+            Assert.True(_reset.gameObject.activeSelf);
         }
 
         /// <summary>Won n times, with the buttons hidden and the game saved.</summary>
         private void Won(int n)
         {
             Assert.Equal(n, _wins);
-            Assert.False(_reset.activeSelf);
+            Assert.False(_reset.gameObject.activeSelf);
             Assert.True(File.Exists(GameManager.SaveDataPath + "Tester.save"));
             Assert.Empty(Host.Errors);
         }

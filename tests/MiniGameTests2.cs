@@ -393,22 +393,8 @@ namespace Tests
         /// </summary>
         private void Stage()
         {
-            Managers();
-            GameScenes.Camera();
+            MiniGameStage(ResetAt, SkipAt);
             GameScenes.Set(GameScenes.DataManager, "translate", GameScenes.Translations((900, "Solve it")));
-            Resources.Register("MessageBox4MG", Host.NewPrefab("MessageBox4MG", typeof(TextMesh), typeof(MyAnimation)));
-            Trigger("ResetButton", ResetAt, MyEventType.MiniGameReset).tag = "Reset";
-            Trigger("SkipButton", SkipAt, MyEventType.MiniGameSkip).tag = "Skip";
-            GameManager.CurrentPlayerName = "Tester";
-            Directory.CreateDirectory(GameManager.SaveDataPath);
-        }
-
-        private static GameObject Trigger(string name, Vector3 at, MyEventType type)
-        {
-            var trigger = GameScenes.Make<BoxCollider2D>(name).gameObject.AddComponent<ButtonTrigger>();
-            trigger.transform.position = at;
-            trigger.TriggeredType = type;
-            return trigger.gameObject;
         }
 
         private static GameObject Hidden(string name)

@@ -29,17 +29,7 @@ namespace Tests
         /// </summary>
         private void Chapter()
         {
-            Managers();
-            Directory.CreateDirectory(GameManager.SaveDataPath);
-            GameManager.CurrentPlayerName = "Tester";
-            Resources.Register("MessageBox4MG", Host.NewPrefab("MessageBox4MG", typeof(TextMesh), typeof(MyAnimation)));
-            GameScenes.Camera();
-            _reset = Clickable<ButtonTrigger>("Reset", -7, -4);
-            _reset.TriggeredType = MyEventType.MiniGameReset;
-            _reset.tag = "Reset";
-            _skip = Clickable<ButtonTrigger>("Skip", 7, -4);
-            _skip.TriggeredType = MyEventType.MiniGameSkip;
-            _skip.tag = "Skip";
+            (_reset, _skip) = MiniGameStage(new Vector3(-7, -4), new Vector3(7, -4));
         }
 
         /// <summary>A game's object, inactive while the scene fills its fields; its win event counted.</summary>

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using Example;
+using Gameplay.Animation;
+using Gameplay.Button;
 using UnityEngine;
 using Xunit;
 
@@ -43,6 +45,28 @@ namespace Tests
         {
             GameScenes.BuildKeptObjects();
             Host.Step();
+        }
+
+        /// <summary>
+        /// The chapter around a mini-game: the kept objects, a main camera, the profile "Tester" and its save folder
+        /// (the menu makes it), the description box prefab and the Reset and Skip buttons the games find by tag.
+        /// </summary>
+        protected (ButtonTrigger reset, ButtonTrigger skip) MiniGameStage(Vector3 resetAt, Vector3 skipAt)
+        {
+            Managers();
+            GameScenes.Camera();
+            GameManager.CurrentPlayerName = "Tester";
+            Directory.CreateDirectory(GameManager.SaveDataPath);
+            Resources.Register("MessageBox4MG", Host.NewPrefab("MessageBox4MG", typeof(TextMesh), typeof(MyAnimation)));
+            return (Trigger("Reset", resetAt, MyEventType.MiniGameReset), Trigger("Skip", skipAt, MyEventType.MiniGameSkip));
+        }
+
+        private static ButtonTrigger Trigger(string tag, Vector3 at, MyEventType type)
+        {
+            var trigger = GameScenes.Make<BoxCollider2D>(tag).gameObject.AddComponent<ButtonTrigger>();
+            trigger.transform.position = at;
+            (trigger.TriggeredType, trigger.tag) = (type, tag);
+            return trigger;
         }
 
         /// <summary>A mouse click at a world point, seen through the main camera, through the loop.</summary>
