@@ -19,6 +19,7 @@ namespace Tests
     {
         private int _wins;
         private ButtonTrigger _reset;
+        private ButtonTrigger _skip;
 
         /// <summary>
         /// The mini-game scene: a main camera, the kept objects, the description box prefab, the Reset and Skip
@@ -26,7 +27,7 @@ namespace Tests
         /// </summary>
         private T Stage<T>() where T : AbstractGame
         {
-            _reset = MiniGameStage(new Vector3(-8, 4.5f), new Vector3(8, 4.5f)).reset;
+            (_reset, _skip) = MiniGameStage(new Vector3(-8, 4.5f), new Vector3(8, 4.5f));
             GameScenes.Set(GameScenes.DataManager, "translate", GameScenes.Translations((700, "Solve it")));
             var root = new GameObject(typeof(T).Name);
             root.SetActive(false);
@@ -411,37 +412,10 @@ namespace Tests
         [Fact]
         public void HatchValvesTurnTheAreaAndTheFreedBallRollsOut()
         {
-            var game = Stage<GameHatch>();
-            var ball = Child<Rigidbody2D>("Ball", game, 0, 1);
-            ball.constraints = RigidbodyConstraints2D.FreezeAll;
-            ball.gameObject.AddComponent<CircleCollider2D>();
-            game.Ball = ball.transform;
-            var area = Child<MyAnimation>("Area", game);
-            area.Translate = false;
-            area.RotateBy = true;
-            area.Duration = 2;
-            area.OnCompleteAction.AddListener(game.EnableColliders);
-            game.Area = area.transform;
-            game.RotationEvent1.AddListener(() => area.RotateByValue(90));
-            game.RotationEvent2.AddListener(() => area.RotateByValue(-90));
+            var (game, ball, exit) = Hatch();
             int stops = 0, resets = 0;
             game.StopEvent.AddListener(() => stops++);
             game.ResetEvent.AddListener(() => resets++);
-            game.Valve1 = Child<CircleCollider2D>("Valve1", game);
-            game.Valve2 = Child<CircleCollider2D>("Valve2", game);
-            // A valve's click asks for a turn and shuts both valves until the area has settled.
-            Clickable(game.Valve1.gameObject, -2, -3, () =>
-            {
-                game.IncRotation(1);
-                game.Valve1.enabled = game.Valve2.enabled = false;
-                game.CheckRotation();
-            });
-            var exit = Child<BoxCollider2D>("Exit", game, 6);
-            exit.isTrigger = true;
-            var trigger = exit.gameObject.AddComponent<OnTriggerEvent>();
-            trigger.Trigger = ball.gameObject;
-            trigger.OnTrigEvent.AddListener(game.CheckWin);
-            Open(game, game.WinEvent);
 
             void Turn()
             {
@@ -474,6 +448,53 @@ namespace Tests
             ball.transform.position = exit.transform.position;
             Host.Step();
             Assert.Equal(1, _wins);
+        }
+
+        /// <summary>
+        /// The hatch as its scene holds it: the ball on its Rigidbody2D, the area that valves turn, and the drain
+        /// trigger at z 0 under the end position Skip gives the ball.
+        /// </summary>
+        private (GameHatch game, Rigidbody2D ball, BoxCollider2D exit) Hatch()
+        {
+            var game = Stage<GameHatch>();
+            var ball = Child<Rigidbody2D>("Ball", game, 0, 1);
+            ball.constraints = RigidbodyConstraints2D.FreezeAll;
+            ball.gameObject.AddComponent<CircleCollider2D>();
+            game.Ball = ball.transform;
+            var area = Child<MyAnimation>("Area", game);
+            area.Translate = false;
+            area.RotateBy = true;
+            area.Duration = 2;
+            area.OnCompleteAction.AddListener(game.EnableColliders);
+            game.Area = area.transform;
+            game.RotationEvent1.AddListener(() => area.RotateByValue(90));
+            game.RotationEvent2.AddListener(() => area.RotateByValue(-90));
+            game.Valve1 = Child<CircleCollider2D>("Valve1", game);
+            game.Valve2 = Child<CircleCollider2D>("Valve2", game);
+            // A valve's click asks for a turn and shuts both valves until the area has settled.
+            Clickable(game.Valve1.gameObject, -2, -3, () =>
+            {
+                game.IncRotation(1);
+                game.Valve1.enabled = game.Valve2.enabled = false;
+                game.CheckRotation();
+            });
+            var exit = Child<BoxCollider2D>("Exit", game, 2.5f, -0.65f);
+            exit.isTrigger = true;
+            var trigger = exit.gameObject.AddComponent<OnTriggerEvent>();
+            trigger.Trigger = ball.gameObject;
+            trigger.OnTrigEvent.AddListener(game.CheckWin);
+            Open(game, game.WinEvent);
+            return (game, ball, exit);
+        }
+
+        [Fact]
+        public void HatchSkipPutsTheBallOverTheDrainWhichWinsOnce()
+        {
+            Hatch();
+            Click(_skip);
+            Wait(1);
+            Won(1);
+            Assert.True(Utils.GetBool(SaveKey.MGSkipUsed.ToString()));
         }
     }
 }
