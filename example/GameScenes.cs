@@ -268,6 +268,8 @@ namespace Example
             menu.quitButton = Button("QuitButton", buttons, menu.QuitGame);
             menu.openChangePlayerPanelButton = Button("ProfilesButton", menu.mainPlayerBgPanel, menu.OpenChangePlayerPanel);
             menu.openChangePlayerPanelButton.gameObject.AddComponent<UnityEngine.EventSystems.EventTrigger>();
+            // CheckPlayersAmount shuts ProfilesButton at six profiles; the name plate still opens the panel.
+            Button("PlayerNameButton", menu.mainPlayerBgPanel, menu.OpenChangePlayerPanel);
             var authors = Make<AuthorsView>("AuthorsView", menu);
             var authorsAnimation = authors.gameObject.AddComponent<UnityEngine.Animation>();
             authorsAnimation.clip = new AnimationClip { name = "Authors", length = 20 };

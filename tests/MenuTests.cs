@@ -139,14 +139,28 @@ namespace Tests
         [Fact]
         public void DeletesProfilesAndMakesADefaultOneAfterTheLast()
         {
-            BootWith(("Anna", 1, 1, 1), ("Bob", 1, 1, 1));
+            var others = new[] { "Bob", "Cid", "Dan", "Eve", "Fay" };
+            BootWith(new[] { "Anna" }.Concat(others).Select(n => (n, 1f, 1f, (byte)1)).ToArray());
             Press("ProfilesButton");
+            Press("CloseProfilesButton");
+            // At six profiles ProfilesButton is shut; the name plate still opens the panel.
+            Press("ProfilesButton");
+            Assert.False(Menu.changePlayerPanel.blocksRaycasts);
+            Press("PlayerNameButton");
+            Assert.True(Menu.changePlayerPanel.blocksRaycasts);
             Press(Menu.playerHandlers[Row("Anna")].deleteProfileButton);
             Assert.True(Menu.warningDeletePlayerPanel.blocksRaycasts);
             Press("ConfirmDeleteButton");
-            Assert.Equal(new[] { "Bob.save" }, Saves());
-            Assert.Equal("Bob", Menu.currentPlayerNameText.text);
-            Assert.Equal(new[] { "1. Bob" }, Menu.playerHandlers.Where(h => h.gameObject.activeSelf).Select(h => h.playerNameText.text));
+            Assert.Equal(others.Select(n => n + ".save"), Saves());
+            Assert.Equal("Fay", Menu.currentPlayerNameText.text);
+            Assert.True(Menu.openChangePlayerPanelButton.interactable);
+            // Only the current profile's row can be deleted; the last one in the list becomes current.
+            for (var i = 0; i < 4; i++)
+            {
+                Press(Menu.playerHandlers[Row(GameManager.CurrentPlayerName)].deleteProfileButton);
+                Press("ConfirmDeleteButton");
+            }
+            Assert.Equal(new[] { "1. " + GameManager.CurrentPlayerName }, Menu.playerHandlers.Where(h => h.gameObject.activeSelf).Select(h => h.playerNameText.text));
             Press(Menu.playerHandlers[0].deleteProfileButton);
             Press("ConfirmDeleteButton");
             Assert.Empty(Saves());
