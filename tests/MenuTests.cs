@@ -152,9 +152,10 @@ namespace Tests
             Assert.True(Menu.warningDeletePlayerPanel.blocksRaycasts);
             Press("ConfirmDeleteButton");
             Assert.Equal(others.Select(n => n + ".save"), Saves());
-            Assert.Equal("Fay", Menu.currentPlayerNameText.text);
+            // The last row, in the order the save folder lists them, becomes current.
+            Assert.Equal(4, Row(Menu.currentPlayerNameText.text));
             Assert.True(Menu.openChangePlayerPanelButton.interactable);
-            // Only the current profile's row can be deleted; the last one in the list becomes current.
+            // Only the current profile's row can be deleted.
             for (var i = 0; i < 4; i++)
             {
                 Press(Menu.playerHandlers[Row(GameManager.CurrentPlayerName)].deleteProfileButton);
