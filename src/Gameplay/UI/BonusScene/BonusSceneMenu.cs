@@ -25,6 +25,7 @@ namespace Gameplay.UI.BonusScene
 
         private UnityEngine.UI.Button currentCloseButton;
         private bool closeButtonBlocker;
+        private Coroutine closeButtonBlockerCoroutine;
 
         private void Start()
         {
@@ -33,8 +34,8 @@ namespace Gameplay.UI.BonusScene
             playButton.interactable = isCompletedTheGame;
             playButton.GetComponent<EventTrigger>().enabled = isCompletedTheGame;
             lockClosed.enabled = !isCompletedTheGame;
-            // Color takes 0..1 floats, so these components are above 1 and get clamped.
-            playButtonText.color = isCompletedTheGame ? new Color(0, 252, 255, 255) : new Color(236, 236, 236, 255);
+            // Color takes 0..1 floats: the byte values are divided by 255.
+            playButtonText.color = isCompletedTheGame ? new Color(0, 252 / 255f, 1, 1) : new Color(236 / 255f, 236 / 255f, 236 / 255f, 1);
             playButtonTooltip.gameObject.SetActive(!isCompletedTheGame);
             
             GameManager.pressedESC += OnEscPressed;
@@ -108,7 +109,8 @@ namespace Gameplay.UI.BonusScene
             // For 0.4 s after each swap Escape is ignored, so one press cannot close two views in
             // a row.
             closeButtonBlocker = true;
-            StartCoroutine(Utils.DelayedAction(0.4f, () => closeButtonBlocker = false));
+            if (closeButtonBlockerCoroutine != null) StopCoroutine(closeButtonBlockerCoroutine);
+            closeButtonBlockerCoroutine = StartCoroutine(Utils.DelayedAction(0.4f, () => closeButtonBlocker = false));
         }
 
         void OnEscPressed()

@@ -40,7 +40,7 @@ namespace Gameplay.UI.BonusScene
         /// Source files are read from StreamingAssets/Sounds and must match each
         /// MusicData.fileName.
         /// </summary>
-        private string getSongsPath =  Path.Combine (Application.streamingAssetsPath, "Sounds");
+        private string getSongsPath;
         private string saveSongsPath;
         
         private List<MusicViewItem> items = new List<MusicViewItem>();
@@ -60,6 +60,7 @@ namespace Gameplay.UI.BonusScene
         
         void Start()
         {
+            getSongsPath = Path.Combine(Application.streamingAssetsPath, "Sounds");
             if (Application.platform == RuntimePlatform.WindowsPlayer ||
                 Application.platform == RuntimePlatform.WindowsEditor)
             {

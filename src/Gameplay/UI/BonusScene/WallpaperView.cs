@@ -30,7 +30,7 @@ namespace Gameplay.UI.BonusScene
         private int numberOfPages;
         private int currentPageNumber = 1;
         private int pageSize = 4;
-        private string getWallpaperPath = Path.Combine(Application.streamingAssetsPath, "Wallpaper");
+        private string getWallpaperPath;
         private string saveWallpaperPath;
         private string firstFolderName = "1920";
         private string secondFolderName = "1600";
@@ -45,6 +45,7 @@ namespace Gameplay.UI.BonusScene
 
         private void Start()
         {
+            getWallpaperPath = Path.Combine(Application.streamingAssetsPath, "Wallpaper");
             // On macOS the Documents folder name is appended again after the MyDocuments path.
             if (Application.platform == RuntimePlatform.OSXPlayer || Application.platform == RuntimePlatform.OSXEditor)
             {
