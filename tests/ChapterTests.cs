@@ -335,6 +335,15 @@ namespace Tests
             panel.GoingUp();
             Host.Run(1.2f);
             Assert.Equal(-4f, panel.transform.position.y, 3);
+
+            Input.mousePosition = Camera.main.WorldToScreenPoint(new Vector3(0, 3));
+            panel.GoingDown();
+            panel.OnClick();
+            panel.GoingUp();
+            Host.Run(2.2f);
+            Input.mousePosition = Camera.main.WorldToScreenPoint(panel.transform.position);
+            Host.Run(1.2f);
+            Assert.Equal(-4f, panel.transform.position.y, 3);
             Assert.Empty(Host.Errors);
         }
 

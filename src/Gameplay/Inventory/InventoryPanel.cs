@@ -171,8 +171,8 @@ namespace Gameplay.Inventory
 
         public void GoingUp()
         {
-            if (!_isLocked) return;
             _isOuterControl = false;
+            if (!_isLocked) return;
             _startTime = Time.time;
             _isUp = false;
             _isMovingUp = false;
