@@ -99,8 +99,8 @@ public class TakeAndUseObj : MonoBehaviour
             ShownSprite.enabled = false;
         }
         else {
-            transform.position = _position;
-            gameObject.layer = _layer;
+            SpriteToHide.transform.position = _position;
+            SpriteToHide.gameObject.layer = _layer;
             SpriteToHide.sortingLayerID = _sortingLayer;
         }
         _onCursorFlag = false;
@@ -122,7 +122,7 @@ public class TakeAndUseObj : MonoBehaviour
             ShownSprite.sortingLayerName = "OnCursorItem";
         }
         else {
-            gameObject.layer = LayerMask.NameToLayer("Inventory");
+            SpriteToHide.gameObject.layer = LayerMask.NameToLayer("Inventory");
             SpriteToHide.sortingLayerName = "OnCursorItem";
         }
         if( OnTakeEvent != null ) {

@@ -610,8 +610,8 @@ namespace Tests
         [Fact]
         public void ToolIsCarriedToItsTargetOrPutBack()
         {
-            TakeAndUseObj torch = null;
-            SpriteRenderer candle = null;
+            TakeAndUseObj torch = null, lamp = null;
+            SpriteRenderer candle = null, glass = null;
             var lit = 0;
             Chapter(() =>
             {
@@ -622,6 +622,12 @@ namespace Tests
                     t.CollidersToHit = new Collider2D[] { candle.GetComponent<BoxCollider2D>() };
                     t.OnHitEvent = new[] { new UnityEvent() };
                     t.OnHitEvent[0].AddListener(() => lit++);
+                });
+                lamp = Thing<TakeAndUseObj>("Lamp", 0, -1, t =>
+                {
+                    t.CollidersToHit = new Collider2D[0];
+                    t.SpriteToHide = glass = GameScenes.Make<SpriteRenderer>("Glass", t);
+                    glass.transform.localPosition = new Vector3(1, 0);
                 });
             });
             Click(torch);
@@ -639,6 +645,11 @@ namespace Tests
             Assert.Equal(1, lit);
             Assert.False(torch.IsOnCursor());
             Assert.False(torch.GetComponent<SpriteRenderer>().enabled);
+
+            Click(lamp);
+            Assert.Equal(LayerMask.NameToLayer("Inventory"), glass.gameObject.layer);
+            ClickAt(new Vector3(0, 3));
+            Assert.Equal((new Vector3(0, -1), new Vector3(1, -1), 0), (lamp.transform.position, glass.transform.position, glass.gameObject.layer));
             Assert.Empty(Host.Errors);
         }
     }
