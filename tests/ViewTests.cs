@@ -259,7 +259,8 @@ namespace Tests
             tutorial.Skip();
             Host.Run(1.6f);
             tutorial.StartThirdTutorial();
-            Assert.Equal((false, "Open the book.", true), (steps[0].blocksRaycasts, tutorial.tutorialText.text, Utils.GetBool(SaveKey.S1SkipTutorial.ToString())));
+            Assert.Equal((false, "Open the book.", true, false, false), (steps[0].blocksRaycasts, tutorial.tutorialText.text, Utils.GetBool(SaveKey.S1SkipTutorial.ToString()),
+                tutorial.tutorialGroup.blocksRaycasts, tutorial.gameObject.activeSelf));
             Assert.Empty(Host.Errors);
         }
     }

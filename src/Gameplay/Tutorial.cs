@@ -67,6 +67,11 @@ namespace Gameplay
         
         public void StartSecondTutorial()
         {
+            if (Utils.GetBool(SaveKey.S1SkipTutorial.ToString()))
+            {
+                return;
+            }
+
             tutorialPanel.gameObject.SetActive(true);
             tutorialGroup.interactable = true;
             tutorialGroup.blocksRaycasts = true;
@@ -81,6 +86,11 @@ namespace Gameplay
         
         public void StartThirdTutorial()
         {
+            if (Utils.GetBool(SaveKey.S1SkipTutorial.ToString()))
+            {
+                return;
+            }
+
             tutorialPanel.gameObject.SetActive(true);
             tutorialGroup.interactable = true;
             tutorialGroup.blocksRaycasts = true;
@@ -95,6 +105,11 @@ namespace Gameplay
         
         public void StartFourthTutorial()
         {
+            if (Utils.GetBool(SaveKey.S1SkipTutorial.ToString()))
+            {
+                return;
+            }
+
             tutorialPanel.gameObject.SetActive(true);
             tutorialGroup.interactable = true;
             tutorialGroup.blocksRaycasts = true;
@@ -150,8 +165,11 @@ namespace Gameplay
             {
                 tutorialText.text = GameSettings.Localization.DataManager.GetTranslate(textId);
 
-                StartCoroutine(Utils.FadeCanvasGroup(true, _currentCanvasGroup, 10f));
-                ActivateCanvasGroup(_currentCanvasGroup);
+                if (_currentCanvasGroup != null)
+                {
+                    StartCoroutine(Utils.FadeCanvasGroup(true, _currentCanvasGroup, 10f));
+                    ActivateCanvasGroup(_currentCanvasGroup);
+                }
 
                 // Incremented immediately here, but for later steps only after the 0.1 s text
                 // fade-out, so a call within that window replays the same step.
