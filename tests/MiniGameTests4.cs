@@ -213,7 +213,8 @@ namespace Tests
             Host.Run(2);
             Assert.True(game.leverCollider.enabled);
             Assert.Equal("idle1", skeleton.AnimationName);
-            Play(0.1f, game.bellowsCollider, notes[1], notes[0]);
+            // A note pressed before the finished melody hands over to the bellows is ignored.
+            Play(0.1f, game.bellowsCollider, notes[1], notes[0], notes[2]);
             Assert.Equal("action1", skeleton.AnimationName);
             Host.Run(1.3f);
             Assert.True(game.bellowsCollider.enabled);

@@ -57,7 +57,7 @@ namespace Gameplay.Games
                 return;
             }
             GameManager.PlaySound(ChapterOneSound.НажатиеНаГриб);
-            if (noteIndex >= 0 && noteIndex < notesTriggers.Length && !_processFlags[noteIndex])
+            if (noteIndex >= 0 && noteIndex < notesTriggers.Length && !_processFlags[noteIndex] && _pressCount < melodyRules[_winCounter].notes.Length)
             {
                 _processFlags[noteIndex] = true;
                 
