@@ -277,6 +277,7 @@ namespace Tests
             game.SymbolRendererList = new[] { Line("Symbol0", game), Line("Symbol1", game, true) };
             var symbol = game.SymbolRendererList[1];
             var path = Points(symbol);
+            var path0 = Points(game.SymbolRendererList[0]);
             var start = new[] { path[0] + Vector3.right * 0.1f };
             Host.Step();
             Assert.False(game.SymbolRendererList[0].gameObject.activeSelf);
@@ -293,6 +294,11 @@ namespace Tests
             Assert.False(symbol.gameObject.activeSelf);
             Assert.True(game.SymbolRendererList[0].gameObject.activeSelf);
             Assert.Equal(0, game.SymbolRendererList[0].positionCount);
+            // Dragging on after a fail: once the red flash clears, a new trace from the start holds.
+            Drag(path0.Take(3).Append(path0[3] + Vector3.up * 2));
+            Drag(Enumerable.Range(0, 20).Select(i => path0[0] + Vector3.right * 0.01f * (i % 2)).Concat(path0));
+            Release(0.1f);
+            Assert.True(symbol.gameObject.activeSelf);
             Assert.Empty(Host.Errors);
         }
 

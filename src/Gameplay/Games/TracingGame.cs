@@ -162,9 +162,10 @@ namespace Gameplay.Games
             else
             {
                 // Any non-executing state, such as lifting the finger, fails an unfinished trace.
-                // A trace that has no progress is left alone.
-                if (_currentSymbol.positionCount != 0)
+                // A trace that has no progress, or has already failed, is left alone.
+                if (_currentSymbol.positionCount != 0 && !_isFailed)
                 {
+                    _isFailed = true;
                     Fail();
                 } 
                 if (ShowDebugData)
