@@ -342,6 +342,16 @@ namespace Tests
             Host.Step();
             UnityEngine.SceneManagement.SceneManager.LoadScene(2);
             Host.Step();
+            // Back through the menu (it loads a profile) into a chapter: a collected piece still gives one message.
+            UnityEngine.SceneManagement.SceneManager.LoadScene(1);
+            Host.Step();
+            UnityEngine.SceneManagement.SceneManager.LoadScene(2);
+            Host.Step();
+            Utils.PuzzleNum = 12;
+            var messages = 0;
+            EventManager.StartListening(MyEventType.BBT.ToString(), () => messages++);
+            EventManager.TriggerEvent(MyEventType.PuzzleFly.ToString());
+            Assert.Equal(1, messages);
             game.OpenPanel();
             Host.Run(0.5f);
             Assert.True(game.notification.enabled);

@@ -105,6 +105,7 @@ namespace Gameplay.Games
         {
             // Build index 1 tears the book down and indices 2 to 6 set it up. Other scenes leave
             // the current state as it is.
+            UnityAction onPuzzleFly = () => { CheckNotification(); };
             SceneManager.sceneLoaded += (scene, mode) =>
             {
                 int index = scene.buildIndex;
@@ -112,9 +113,7 @@ namespace Gameplay.Games
                 {
                     _isInitialize = false;
                     ClosePanel();
-                    // This lambda is a new delegate instance, not the one passed to
-                    // StartListening.
-                    EventManager.StopListening(MyEventType.PuzzleFly.ToString(), () => { CheckNotification(); });
+                    EventManager.StopListening(MyEventType.PuzzleFly.ToString(), onPuzzleFly);
                 }
                 else if (index >= 2 && index <= 6 && !_isInitialize)
                 {
@@ -122,7 +121,7 @@ namespace Gameplay.Games
                     // Always reopens on the first page when entering a gameplay scene.
                     SetPuzzle(0);
                     CheckNotification(false);
-                    EventManager.StartListening(MyEventType.PuzzleFly.ToString(), () => { CheckNotification(); });
+                    EventManager.StartListening(MyEventType.PuzzleFly.ToString(), onPuzzleFly);
                 }
             };
         }
