@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Example;
 using Gameplay.Animation;
@@ -299,6 +300,34 @@ namespace Tests
             Drag(Enumerable.Range(0, 20).Select(i => path0[0] + Vector3.right * 0.01f * (i % 2)).Concat(path0));
             Release(0.1f);
             Assert.True(symbol.gameObject.activeSelf);
+            Assert.Empty(Host.Errors);
+        }
+
+        [Fact]
+        public void AGameWonOnAChapterWithoutResetButtonIsSaved()
+        {
+            Managers();
+            GameScenes.Camera();
+            GameManager.CurrentPlayerName = "Tester";
+            Directory.CreateDirectory(GameManager.SaveDataPath);
+            Resources.Register("MessageBox4MG", Host.NewPrefab("MessageBox4MG", typeof(TextMesh), typeof(MyAnimation)));
+            var root = new GameObject("Hatch");
+            root.SetActive(false);
+            var game = root.AddComponent<GameHatch>();
+            game.Ball = GameScenes.Make<Rigidbody2D>("Ball", game).transform;
+            game.Area = GameScenes.Make<MyAnimation>("Area", game).transform;
+            game.Valve1 = GameScenes.Make<CircleCollider2D>("Valve1", game);
+            game.Valve2 = GameScenes.Make<CircleCollider2D>("Valve2", game);
+            var won = 0;
+            game.WinEvent.AddListener(() => won++);
+            root.SetActive(true);
+            game.Activate(false);
+            Host.Step();
+            game.Hit();
+            game.CheckWin();
+
+            Assert.Equal(1, won);
+            Assert.True(File.Exists(GameManager.SaveDataPath + "Tester.save"));
             Assert.Empty(Host.Errors);
         }
 

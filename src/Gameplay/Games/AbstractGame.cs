@@ -192,8 +192,11 @@ public abstract class AbstractGame : MonoBehaviour
             return;
         }        
 
-        _resetButton.SetActive(false);
-        _skipButton.SetActive(false);
+        if (_resetButton)
+        {
+            _resetButton.SetActive(false);
+            _skipButton.SetActive(false);
+        }
         // The sum is a sound enum offset by winSoundId. A zero total means no story sound is
         // configured.
         if (winSound + winSoundId != 0)
@@ -207,8 +210,11 @@ public abstract class AbstractGame : MonoBehaviour
 
     public void DisableResetButton()
     {
-        _resetButton.SetActive(false);
-        _skipButton.SetActive(false);
+        if (_resetButton)
+        {
+            _resetButton.SetActive(false);
+            _skipButton.SetActive(false);
+        }
     }
 
     private void InitResetButton()
