@@ -124,7 +124,7 @@ namespace Gameplay.Games
             GameManager.PlaySound(ChapterOneSound.ВыстрелПалкой);
             _bellowsReady = false;
             bellowsCollider.enabled = false;
-            leverCollider.enabled = true;
+            leverCollider.enabled = _winCounter < melodyRules.Length;
             _action?.Invoke();
         }
 
@@ -142,8 +142,7 @@ namespace Gameplay.Games
             StartCoroutine(Utils.DelayedAction(1f, () =>
             {
                 float summaryTime = 0;
-                // Indexes by _winCounter; if Replay is still reachable after the last melody, this
-                // is past the end of melodyRules.
+                // Indexes by _winCounter; the bellows leave the lever off after the last melody.
                 ushort[] notes = melodyRules[_winCounter].notes;
                 foreach (var note in notes)
                 {
