@@ -176,6 +176,14 @@ namespace Tests
             Assert.Equal(0f, game.area.eulerAngles.z, 1);
             Assert.Equal(2, acorns[0].CurrentPositionId);
             Assert.Same(game.acorns[3], game.acornsNodes[0]);
+            // A reset while a swap still flies stops it: the board stays level and the acorns stay home.
+            Click(acorns[0]);
+            Click(acorns[2]);
+            Wait(2);
+            Click(_reset.transform);
+            Wait(7.5f);
+            Assert.Equal(0f, game.area.eulerAngles.z, 1);
+            Assert.Equal(bowls[1].transform.position, acorns[0].transform.position);
             Swap();
             Assert.Equal(0, _wins);
             game.ball2.position = water.transform.position;

@@ -246,7 +246,9 @@ namespace Gameplay.Games.GameBean
 		/// </summary>
 		public override void Reset()
 		{
+			StopAllCoroutines();
 			FullStop();
+			_previousAcorn = null;
 
 			ball2.localPosition = _ball2StartPosition;
 
@@ -271,11 +273,13 @@ namespace Gameplay.Games.GameBean
 				// transform.
 				tr.GetComponent<Acorn>().transform.SetParent(transform);
 				tr.GetComponent<Acorn>().ResetPosition();
+				tr.transform.localScale = new Vector3(1, 1, 1);
 			}
 
 			foreach (var b in bowls)
 			{
 				b.ResetWeight();
+				b.Stop();
 			}
 
 			DisableColliders(true);
