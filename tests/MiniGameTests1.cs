@@ -301,7 +301,8 @@ namespace Tests
             var segments = Enumerable.Range(1, 10).Select(n => Clickable(new GameObject("Segment" + n), n - 5.5f, -4, () => game.SwitchSegment(n), game)).ToArray();
             Random.InitState(2032);
             Open(game, game.winEvent);
-            // Reset draws the pieces anew; from this seed's draw five turns solve it.
+            // Reset draws the pieces anew, here while a turn still runs; from this seed's draw five turns solve it.
+            Click(segments[0]);
             Click(_reset.transform);
 
             // A turn is refused while the last one runs.
@@ -317,6 +318,19 @@ namespace Tests
             }
             Assert.Equal(Enumerable.Range(0, 11).Select(p => new Vector2(p - 5, 2)), game.gameElementsList.Select(e => (Vector2)e.transform.localPosition));
             Assert.Equal(Color.white, game.gameElementsList[0].color);
+            Won(1);
+        }
+
+        [Fact]
+        public void DreamCatcherSkipDuringATurnLeavesThePiecesHome()
+        {
+            var game = Stage<GameDreamCatcher>();
+            game.gameElementsList = Enumerable.Range(0, 11).Select(p => Child<SpriteRenderer>("Piece" + p, game, p - 5, 2)).ToArray();
+            Open(game, game.winEvent);
+            game.SwitchSegment(6);
+            Click(_skip);
+            Wait(1);
+            Assert.Equal(Enumerable.Range(0, 11).Select(p => new Vector2(p - 5, 2)), game.gameElementsList.Select(e => (Vector2)e.transform.localPosition));
             Won(1);
         }
 

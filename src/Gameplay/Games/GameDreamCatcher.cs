@@ -201,6 +201,8 @@ namespace Gameplay.Games
 		/// </summary>
 		public override void Reset()
 		{
+			StopAllCoroutines();
+			_complete1 = _complete2 = _complete3 = _complete4 = true;
 			Randomize();
 		}
 
@@ -210,6 +212,7 @@ namespace Gameplay.Games
 		protected override void Skip()
 		{
 			base.Skip();
+			StopAllCoroutines();
 			for (ushort i = 0; i < gameElementsList.Length; i++)
 			{
 				gameElementsList[i].transform.localPosition = _winPositionsList[i];
