@@ -378,6 +378,23 @@ namespace Tests
         }
 
         [Fact]
+        public void FlasksSkipDuringATurnPutsTheFlasksHomeAndWinsOnce()
+        {
+            var game = Stage<GameFlasks>();
+            var f = new[] { "2", "1", "8", "3" }.Select(n => Child<SpriteRenderer>("Marker", Child<SpriteRenderer>(n, game)).transform.parent).ToArray();
+            ElementsRepository.Transforms[] Rows(params Transform[][] rows) => rows.Select(r => new ElementsRepository.Transforms { Transform = r }).ToArray();
+            game.ObjectRow = Rows(new[] { f[0], f[1] }, new[] { f[2], f[3] });
+            game.FinalObjectRow = Rows(new[] { f[1], f[0] }, new[] { f[2], f[3] });
+            game.NodePositionRow = new[] { 2, -2 }.Select(y => new ElementsRepository.Vectors { Vector = new[] { new Vector2(-1, y), new Vector2(1, y) } }).ToArray();
+            Open(game, game.WinEvent);
+            game.Move(2);
+            Click(_skip);
+            Wait(1);
+            Assert.Equal(new Vector3(-1, -2), f[2].localPosition);
+            Won(1);
+        }
+
+        [Fact]
         public void GramophoneMiceCarryDisksWhileTheCircleTurns()
         {
             var game = Stage<GameGramophone>();

@@ -87,6 +87,7 @@ namespace Gameplay.Games {
 
     protected override void Skip() {
       base.Skip();
+      _isMoving = false;
       Reset(ObjectRow, FinalObjectRow);
       Initialization(ObjectRow, NodePositionRow);
       CheckWin();
