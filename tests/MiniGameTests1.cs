@@ -225,8 +225,59 @@ namespace Tests
         [Fact]
         public void DoorFrogsAndMosquitoesChangeSides()
         {
+            var game = Door();
+            var nodes = game.nodeList;
+            GamePiece At(int node) => DoorPiece(game, node);
+            void Move(int from, int to)
+            {
+                Click(At(from));
+                Click(nodes[to]);
+                Wait(0.6f);
+            }
+
+            // Only free nodes are offered: the frog's node next to the mosquito is not.
+            Click(At(0));
+            Assert.Equal(new[] { nodes[6] }, nodes.Where(n => n.gameObject.activeSelf));
+            Click(At(0));
+            Assert.DoesNotContain(nodes, n => n.gameObject.activeSelf);
+            Move(11, 6);
+            Assert.True(nodes[6].occupied && !nodes[11].occupied);
+            Click(_reset.transform);
+            Assert.True(nodes[11].occupied && !nodes[6].occupied);
+            for (var i = 0; i < 6; i++)
+            {
+                Assert.Equal(0, _wins);
+                Move(11 + i, 6);
+                Move(i, 11 + i);
+                Move(6, i);
+            }
+            Assert.True(At(11).PieceType && !At(0).PieceType);
+            Won(1);
+            // The piece that made the winning move lands shut, as every other piece.
+            Click(At(5));
+            Assert.DoesNotContain(nodes, n => n.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void DoorSkipDuringAFlightLeavesEveryPieceShut()
+        {
+            var game = Door();
+            Click(DoorPiece(game, 11));
+            Click(game.nodeList[6]);
+            Click(_skip);
+            Wait(1);
+            Won(1);
+            Click(DoorPiece(game, 6));
+            Assert.DoesNotContain(game.nodeList, n => n.gameObject.activeSelf);
+        }
+
+        /// <summary>
+        /// The door's graph: six mosquitoes on nodes 0-5, six frogs on 11-16; node i links to 11+i and to the spare
+        /// node 6. The frogs are set up as the scene's event does.
+        /// </summary>
+        private GameDoor Door()
+        {
             var game = Stage<GameDoor>();
-            // Six mosquitoes on nodes 0-5, six frogs on 11-16; node i links to 11+i and to the spare node 6.
             game.nodeList = Enumerable.Range(0, 17).Select(i =>
             {
                 var node = Child<GameNode>("Node" + i, game);
@@ -253,44 +304,21 @@ namespace Tests
             }
             game.mosquitoPrefab = Piece("Mosquito");
             game.frogPrefab = Piece("Frog");
-            // The pieces' clicks are wired on each copy, as the prefab's own listener is in the game.
-            GamePiece At(int node)
-            {
-                var pieces = game.GetComponentsInChildren<GamePiece>();
-                foreach (var p in pieces.Where(p => p.CurrentNodeIndex == node))
-                {
-                    p.GetComponent<ButtonEvent>().Event.RemoveAllListeners();
-                    p.GetComponent<ButtonEvent>().Event.AddListener(p.Selected);
-                }
-                return pieces.Single(p => p.CurrentNodeIndex == node);
-            }
-            void Move(int from, int to)
-            {
-                Click(At(from));
-                Click(nodes[to]);
-                Wait(0.6f);
-            }
             Open(game, game.winEvent, game.SetUpFrogs);
             Assert.True(Utils.GetBool(SaveKey.S2L1Key01MgDoorFrogsSetUp.ToString()));
+            return game;
+        }
 
-            // Only free nodes are offered: the frog's node next to the mosquito is not.
-            Click(At(0));
-            Assert.Equal(new[] { nodes[6] }, nodes.Where(n => n.gameObject.activeSelf));
-            Click(At(0));
-            Assert.DoesNotContain(nodes, n => n.gameObject.activeSelf);
-            Move(11, 6);
-            Assert.True(nodes[6].occupied && !nodes[11].occupied);
-            Click(_reset.transform);
-            Assert.True(nodes[11].occupied && !nodes[6].occupied);
-            for (var i = 0; i < 6; i++)
+        /// <summary>The piece on a node; the pieces' clicks are wired on each copy, as the prefab's own listener is in the game.</summary>
+        private static GamePiece DoorPiece(GameDoor game, int node)
+        {
+            var pieces = game.GetComponentsInChildren<GamePiece>();
+            foreach (var p in pieces.Where(p => p.CurrentNodeIndex == node))
             {
-                Assert.Equal(0, _wins);
-                Move(11 + i, 6);
-                Move(i, 11 + i);
-                Move(6, i);
+                p.GetComponent<ButtonEvent>().Event.RemoveAllListeners();
+                p.GetComponent<ButtonEvent>().Event.AddListener(p.Selected);
             }
-            Assert.True(At(11).PieceType && !At(0).PieceType);
-            Won(1);
+            return pieces.Single(p => p.CurrentNodeIndex == node);
         }
 
         [Fact]

@@ -124,7 +124,8 @@ namespace Gameplay.Games
 			_currentPiece.CurrentNodeIndex = newNode.Index;
 			newNode.occupied = true;
 			// The collider stays off while the piece is moving and comes back in the completion
-			// callback, which blocks reselecting a piece mid-flight.
+			// callback, which blocks reselecting a piece mid-flight; once the game is complete it
+			// stays off.
 			_currentPiece.boxCollider.enabled = false;
 			StartCoroutine(Utils.FadeFromTo(_currentPiece.shadowImage, Color.clear, 0.25f));
 
@@ -136,6 +137,7 @@ namespace Gameplay.Games
 			var endPos = newNode.transform.localPosition;
 			StartCoroutine(Utils.MoveFromTo(startPos, endPos, tmpTransform, 0.5f, () =>
 			                                                                           {
+				                                                                           if (_gameComplete) return;
 				                                                                           tmpPiece.boxCollider.enabled = true;
 				                                                                           StartCoroutine(Utils.FadeFromTo(tmpPiece.shadowImage, Color.white, 0.25f));
 			                                                                           }));
@@ -148,6 +150,7 @@ namespace Gameplay.Games
 		/// </summary>
 		public override void Reset()
 		{
+			_gameComplete = false;
 			Deselected();
 			foreach (var piece in _gObjList)
 			{
@@ -246,6 +249,7 @@ namespace Gameplay.Games
 		protected override void Skip()
 		{
 			base.Skip();
+			_gameComplete = true;
 			foreach (var piece in _gObjList)
 			{
 				piece.boxCollider.enabled = false;
@@ -277,6 +281,7 @@ namespace Gameplay.Games
 
 			if (gameComplete)
 			{
+				_gameComplete = true;
 				foreach (var piece in _gObjList)
 				{
 					piece.boxCollider.enabled = false;
@@ -299,6 +304,7 @@ namespace Gameplay.Games
 		public UnityEvent winEvent;
 
 		private GamePiece _currentPiece;
+		private bool _gameComplete;
 		private List<GamePiece> _gObjList;
 		private List<ushort> _occupiedNodeList;
 	}
