@@ -89,6 +89,9 @@ namespace Gameplay.Games
 
 		public override void Reset()
 		{
+			_isMovingUpOrDown = false;
+			_isMovingLeftOrRight = false;
+			Destroy(_tmpObj);
 			for (int i = 0; i < ObjectRow.Length; i++)
 			{
 				for (int j = 0; j < ObjectRow[i].Transform.Length; j++)
