@@ -86,8 +86,10 @@ namespace Tests
 
         private static void Wait(float seconds) => Host.Run(seconds);
 
-        [Fact]
-        public void BarometerBallsReachTheirSlotsAndLightTheBoard()
+        /// <summary>
+        /// One flask and its board: slot 0 is the free entry; A, B, C sit in 1, 2, 3 and belong in 3, 1, 2.
+        /// </summary>
+        private (Ball[] balls, GameObject part) Barometer()
         {
             var game = Stage<GameBarometer>();
             var flask = Child<Flask>("Flask", game);
@@ -95,7 +97,6 @@ namespace Tests
             var part = Child<Transform>("Part", board).gameObject;
             part.SetActive(false);
             GameScenes.Set(board, "parts", new[] { part });
-            // Slot 0 is the free entry; A, B, C sit in 1, 2, 3 and belong in 3, 1, 2.
             var balls = new[] { (1, 3), (2, 1), (3, 2) }.Select((b, i) =>
             {
                 var ball = Child<Ball>("Ball" + i, flask, 0, b.Item1 * 1.652f);
@@ -107,6 +108,13 @@ namespace Tests
             GameScenes.Set(game, "flasks", new[] { flask });
             GameScenes.Set(game, "boards", new[] { board });
             Open(game, game.winEvent);
+            return (balls, part);
+        }
+
+        [Fact]
+        public void BarometerBallsReachTheirSlotsAndLightTheBoard()
+        {
+            var (balls, part) = Barometer();
 
             // A click while a ball flies is refused: the colliders are off.
             Click(balls[2]);
@@ -122,6 +130,18 @@ namespace Tests
             Click(balls[1]);
             Wait(1.5f);
             Assert.Equal(new[] { 3, 1, 2 }, balls.Select(b => b.currentPositionId));
+            Assert.True(part.activeSelf);
+            Won(1);
+        }
+
+        [Fact]
+        public void BarometerSkipDuringAFlightKeepsTheSolvedLayout()
+        {
+            var (balls, part) = Barometer();
+            Click(balls[2]);
+            Click(_skip);
+            Wait(1.5f);
+            Assert.Equal(2 * 1.652f, balls[2].transform.localPosition.y, 3);
             Assert.True(part.activeSelf);
             Won(1);
         }

@@ -41,6 +41,7 @@ namespace Gameplay.Games.GameBarometer
 
 		public void SetWinPosition()
 		{
+			StopAllCoroutines();
 			balls.ToList().ForEach(b =>
 			{
 				b.SetWinPosition(step);
