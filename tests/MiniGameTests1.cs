@@ -204,6 +204,11 @@ namespace Tests
             Wait(7.5f);
             Assert.Equal(0f, game.area.eulerAngles.z, 1);
             Assert.Equal(bowls[1].transform.position, acorns[0].transform.position);
+            // Reopening resets the game, and its opening sound still plays after that Reset.
+            game.gameObject.SetActive(false);
+            game.gameObject.SetActive(true);
+            Wait(0.3f);
+            Assert.Equal("MGActivation", UnityEngine.Object.FindObjectOfType<GameManager>().uIAudioSource.Played.Last().name);
             Swap();
             Assert.Equal(0, _wins);
             game.ball2.position = water.transform.position;

@@ -92,13 +92,13 @@ public abstract class AbstractGame : MonoBehaviour
 
             GameManager.Inventory.InventoryPanel.GoingDown();
             
-            // The handle is kept so OnDisable can stop the delayed sound if the game closes within
-            // 0.25 s.
-            _coroutine = StartCoroutine(Utils.DelayedAction(0.25f, () => GameManager.PlayUISound(UISound.MGActivation)));
             // The first activation keeps the state as it was loaded. Every later activation calls
             // Reset.
             if (wasActivated) { Reset(); }
             else { wasActivated = true; }
+            // The handle is kept so OnDisable can stop the delayed sound if the game closes within
+            // 0.25 s. It starts after Reset, which may stop the game's coroutines.
+            _coroutine = StartCoroutine(Utils.DelayedAction(0.25f, () => GameManager.PlayUISound(UISound.MGActivation)));
             return;
         }
         
