@@ -209,7 +209,9 @@ namespace Tests
         public void PictureResetShufflesAndSkipPlacesEveryFragment()
         {
             Picture(out var fragments, out var start);
+            UnityEngine.Random.InitState(1); // the shuffle's first turn, of zone 0, solves the board
             ClickAt(ResetAt);
+            Assert.Equal(0, _wins);
             Assert.Equal(Enumerable.Range(0, 12), fragments.Select(f => f.currentPositionId).OrderBy(i => i));
             Assert.All(fragments, f => Assert.Equal(start[f.currentPositionId], f.transform.localPosition));
             Assert.Contains(fragments, f => f.currentPositionId != f.startPositionId);

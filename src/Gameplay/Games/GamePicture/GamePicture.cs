@@ -116,8 +116,9 @@ namespace Gameplay.Games.GamePicture
                 }
             }
 
-            // Called without animation too, so a shuffle that lands solved raises the win event.
-            CheckWin();
+            // Only a player's turn checks here; the shuffle checks once after its last turn, so a
+            // shuffle that lands solved raises the win event.
+            if (useAnim) { CheckWin(); }
         }
 
         private void CheckWin()
@@ -137,6 +138,8 @@ namespace Gameplay.Games.GamePicture
             {
                 Rotate(Random.Range(0, 6), false);
             }
+
+            CheckWin();
         }
 
         private void BlockButtons(bool flag = false)
