@@ -307,6 +307,11 @@ namespace Tests
             Paint();
             Assert.Equal(1, _wins);
             Assert.Equal(new[] { Color.red, Color.green, purple, Color.blue, game.yellowColor }, game.petals.Select(p => p.color));
+            game.AddRedColor();
+            game.ApplyColor();
+            game.RotatePetals();
+            Host.Run(1.1f);
+            Assert.Equal(Color.red, game.petals[4].color);
             Assert.Empty(Host.Errors);
         }
 

@@ -117,11 +117,13 @@ public class AlchemyInteractive : MonoBehaviour
         GameManager.PlaySound(ChapterOneSound.ПокраскаЛепестков);
         _petalsColor[_upPetalIndex] = _resultColor;
         // Timing: the petal fades at 0.2 s, the win check runs at 0.5 s after the state is set,
-        // and the liquid clears at 1 s. The fade reads _upPetalIndex only when it runs, so
-        // rotating before then paints a different petal.
+        // and the liquid clears at 1 s. The petal and colour are taken now, so rotating or mixing
+        // before the fade still paints the petal stored above.
+        var petal = petals[_upPetalIndex];
+        var color = _resultColor;
         StartCoroutine(Utils.DelayedAction(0.2f, () =>
         {
-            StartCoroutine(Utils.FadeFromTo(petals[_upPetalIndex], _resultColor, 0.25f));
+            StartCoroutine(Utils.FadeFromTo(petal, color, 0.25f));
         }));
         StartCoroutine(Utils.DelayedAction(0.5f, () =>
         {
