@@ -117,8 +117,8 @@ public class AlchemyInteractive : MonoBehaviour
         GameManager.PlaySound(ChapterOneSound.ПокраскаЛепестков);
         _petalsColor[_upPetalIndex] = _resultColor;
         // Timing: the petal fades at 0.2 s, the win check runs at 0.5 s after the state is set,
-        // and the liquid clears at 1 s. The petal and colour are taken now, so rotating or mixing
-        // before the fade still paints the petal stored above.
+        // and the liquid clears at 1 s unless a new mix has begun. The petal and colour are taken
+        // now, so rotating or mixing before the fade still paints the petal stored above.
         var petal = petals[_upPetalIndex];
         var color = _resultColor;
         StartCoroutine(Utils.DelayedAction(0.2f, () =>
@@ -131,7 +131,7 @@ public class AlchemyInteractive : MonoBehaviour
         }));
         StartCoroutine(Utils.DelayedAction(1f, () =>
         {
-            Mix(Color.white);
+            if (_resultColor == color) { Mix(Color.white); }
         }));
 
     }
