@@ -291,7 +291,7 @@ namespace Tests
             }
 
             Paint(game.AddYellowColor, game.AddRedColor);
-            Assert.Equal(new Color(1, 0.5f, 0.5f, 1), game.petals[0].color);
+            Assert.Equal(new Color(1, 0.5f, 0, 1), game.petals[0].color);
             Paint(game.AddRedColor);
             foreach (var adds in new[] { new System.Action[] { game.AddBlueColor, game.AddYellowColor }, new System.Action[] { game.AddBlueColor, game.AddRedColor },
                          new System.Action[] { game.AddBlueColor } })

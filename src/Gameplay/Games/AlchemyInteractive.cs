@@ -183,9 +183,9 @@ public class AlchemyInteractive : MonoBehaviour
 
     private void MixColor(Color color)
     {
-        var currentColor = _resultRenderer.GetColor();
-        // Takes the average of each channel with the liquid's current rendered colour. Example:
-        // red (1,0,0) with white (1,1,1) gives (1,0.5,0.5).
+        var currentColor = _resultColor;
+        // Takes the average of each channel with the liquid's current mix, not the colour still
+        // fading in. Example: red (1,0,0) with yellow (1,1,0) gives (1,0.5,0).
         currentColor = new Color((currentColor.r + color.r)*0.5f, (currentColor.g + color.g) * 0.5f, (currentColor.b + color.b) * 0.5f, 1);
         Mix(currentColor);
     }
