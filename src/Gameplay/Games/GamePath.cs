@@ -159,9 +159,9 @@ namespace Gameplay.Games {
             }
 
             // The loops paint every cell from the previous cell to (i, j) on the shared row or
-            // column. HighlightPath only offers direct neighbours, so this is normally a single
-            // cell.
-            if (_highlightFlag) {
+            // column. Only a grey cell, one HighlightPath offered as a direct neighbour, extends the
+            // path, so this is a single cell.
+            if (_highlightFlag && _elementsSprites[i, j].color == Color.gray) {
                 if (_previousI == i) {
                     if (j > _previousJ) {
                         for (var c = _previousJ + 1; c <= j; c++) {
@@ -200,6 +200,8 @@ namespace Gameplay.Games {
                 _highlightFlag = false;
             }
             else {
+                // Another path's last cell clicked while options are shown drops them first.
+                RemoveHighlights();
                 HighlightPath(i, j);
                 _elementsColliders[i, j].enabled = false;
                 _elementsMatrix[i, j].GetComponent<PathNode>().PlayAnim(false);
