@@ -135,6 +135,12 @@ namespace Gameplay.Games.GamePlanet
             // Planet.Reset does itself.
             StopAllCoroutines();
             planets.ToList().ForEach(p => p.Reset());
+            // A planet picked before the reset is let go and shrunk back.
+            if (previousPlanet != null)
+            {
+                previousPlanet.transform.localScale = new Vector3(1, 1, 1);
+                previousPlanet = null;
+            }
         }
 
         protected override void Skip()
