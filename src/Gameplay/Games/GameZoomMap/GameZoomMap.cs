@@ -157,11 +157,14 @@ namespace Gameplay.Games.GameZoomMap
 
         protected override void Skip()
         {
+            // As in Reset, a move still under way must not carry on or win again after the skip.
+            StopAllCoroutines();
             circles.ToList().ForEach(circle =>
             {
                 // Moves each circle to the start position of the circle whose start id equals its
                 // target id, which requires every target id to match some start id.
                 circle.SetPosition(circles.FirstOrDefault(c => c.startPositionId == circle.targetPositionId).startPosition);
+                circle.currentPositionId = circle.targetPositionId;
                 circle.transform.localRotation = Quaternion.identity;
                 circle.SetCondition(3);
             });
