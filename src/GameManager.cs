@@ -455,7 +455,7 @@ public static void LoadGame(Action<string> dataDamagedAction = null)
     {
         if (File.Exists(SaveDataPath + CurrentPlayerName + ".save"))
         {
-            var bf = new BinaryFormatter();
+            var bf = new BinaryFormatter { Binder = new VersionDeserializationBinder() };
             var file = File.Open(SaveDataPath + CurrentPlayerName + ".save", FileMode.Open);
             SaveData data;
             try

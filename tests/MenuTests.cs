@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
 using Example;
 using GameSettings;
 using UnityEngine;
@@ -89,6 +90,12 @@ namespace Tests
             var damaged = new List<string>();
             GameManager.LoadGame(damaged.Add);
             Assert.Empty(damaged);
+            // A save holding a type that no save is made of counts as damaged too.
+            var save = Utils.CreateSaveData();
+            save.ItemSaveData = new Dictionary<string, ushort>(StringComparer.OrdinalIgnoreCase);
+            using (var file = File.Create(GameManager.SaveDataPath + "Bob.save")) new BinaryFormatter().Serialize(file, save);
+            GameManager.LoadGame(damaged.Add);
+            Assert.Equal(new[] { "Bob" }, damaged);
             Assert.Empty(Host.Errors);
         }
 
