@@ -226,7 +226,7 @@ public class MainMenu : MonoBehaviour
         if( _playerList.Count == 0 ) {
             CreateDefaultProfile();
         }
-        else {
+        else if( string.IsNullOrEmpty( GameManager.CurrentPlayerName ) ) {
             SetPlayerName( _playerList.Count - 1 );
         }
 

@@ -162,8 +162,15 @@ namespace Tests
             // The last row, in the order the save folder lists them, becomes current.
             Assert.Equal(4, Row(Menu.currentPlayerNameText.text));
             Assert.True(Menu.openChangePlayerPanelButton.interactable);
+            // Deleting a row other than the current one keeps the current profile.
+            Press(Menu.playerHandlers[0].selectProfileButton);
+            var current = GameManager.CurrentPlayerName;
+            Menu.OnDeletePlayer(1);
+            Host.Run(0.5f);
+            Press("ConfirmDeleteButton");
+            Assert.Equal((current, 4), (GameManager.CurrentPlayerName, Saves().Length));
             // Only the current profile's row can be deleted.
-            for (var i = 0; i < 4; i++)
+            for (var i = 0; i < 3; i++)
             {
                 Press(Menu.playerHandlers[Row(GameManager.CurrentPlayerName)].deleteProfileButton);
                 Press("ConfirmDeleteButton");
