@@ -349,6 +349,10 @@ namespace Tests
                 Assert.Equal(("Bob", 1), (profiles.GameConfig.CurrentPlayerName, profiles.UsersCount));
                 var saves = Path.Combine(Folder, "TorlaNix", "Magic");
                 Assert.Equal(new[] { "Bob.save", "game.conf" }, Directory.GetFiles(saves).Select(Path.GetFileName).OrderBy(f => f));
+                // A current name that the save folder's path holds as well.
+                profiles.SwitchToProfile("Magic");
+                profiles.DeleteProfile("Bob");
+                Assert.Equal(new[] { "game.conf", "Magic.save" }, Directory.GetFiles(saves).Select(Path.GetFileName).OrderBy(f => f));
             }
             finally
             {

@@ -88,9 +88,8 @@ namespace GameSettings
             {
                 return;
             }
-            // Builds the deleted player's path by swapping the current name for the target name
-            // inside the current profile path.
-            File.Delete(ProfilePath.Replace(GameConfig.CurrentPlayerName, profileName).ToString());
+            // Builds the deleted player's path from the save folder and the target name.
+            File.Delete(_savePath + "/" + profileName + ".save");
             GameConfig.PlayersName.Remove(profileName);
             _usersCount--;
             //Chose another profile
