@@ -1,6 +1,6 @@
 /*
  * Swaps the cursor while the pointer is over this object's collider and restores the default
- * cursor on exit or when the object is disabled. None of this happens when CursorManager reports
+ * cursor on exit or when the object is disabled while hovered. None of this happens when CursorManager reports
  * the system cursor.
  */
 using UnityEngine;
@@ -12,6 +12,7 @@ public class SetCursorType : MonoBehaviour
 
     private CursorData _cursorData;
     private CursorData _defaultCursorData;
+    private bool _hovered;
     
     public void Set(CursorType type)
     {
@@ -29,12 +30,14 @@ public class SetCursorType : MonoBehaviour
 
     void OnMouseEnter()
     {
+        _hovered = true;
         if (!CursorManager.IsSystemCursor)
             Cursor.SetCursor(_cursorData.Texture, _cursorData.HotSpot, _cursorData.Mode);
     }
 
     void OnMouseExit()
     {
+        _hovered = false;
         if (!CursorManager.IsSystemCursor)
             Cursor.SetCursor(_defaultCursorData.Texture, _defaultCursorData.HotSpot, _defaultCursorData.Mode);
     }
@@ -43,7 +46,8 @@ public class SetCursorType : MonoBehaviour
     {
         // The null check covers a disable that happens before Start ran; resetting here keeps the
         // cursor from staying changed when a hovered object is hidden.
-        if (!CursorManager.IsSystemCursor && _defaultCursorData != null)
+        if (_hovered && !CursorManager.IsSystemCursor && _defaultCursorData != null)
             Cursor.SetCursor(_defaultCursorData.Texture, _defaultCursorData.HotSpot, _defaultCursorData.Mode);
+        _hovered = false;
     }
 }

@@ -19,7 +19,7 @@ public class WatchTheCursorTale : MonoBehaviour {
         // horizontally.
         Vector3 norm = Vector2.Lerp( _startPosition, new Vector2(-v.x, v.y).normalized, 0.13f );
 
-        transform.localPosition = new Vector3 (norm.y, norm.x, norm.z);
+        transform.localPosition = new Vector3 (norm.y, norm.x, _startPosition.z);
     }
 
     public void ChangeAnimationMode() {

@@ -56,7 +56,7 @@ namespace Assets.Scripts.Tavern.Scenes.GameMap
 
             // The integer Range(0, 4) yields 0 to 3. These place the butterfly 15 units right or
             // left of the camera's x at a random height within ±9.5, or on the top or bottom row
-            // at y = ±9.5 with x from -15 to 15, so the default branch is never reached.
+            // at y = ±9.5 with x within ±15 of the camera's, so the default branch is never reached.
             switch (Random.Range(0, 4))
             {
                 case 0:
@@ -66,10 +66,10 @@ namespace Assets.Scripts.Tavern.Scenes.GameMap
                     butterfly_obj.transform.position = new Vector3(_camera.position.x - 15, Random.Range(-9.5f, 9.5f), 0);
                     break;
                 case 2:
-                    butterfly_obj.transform.position = new Vector3(Random.Range(-15f, 15f), 9.5f, 0);
+                    butterfly_obj.transform.position = new Vector3(_camera.position.x + Random.Range(-15f, 15f), 9.5f, 0);
                     break;
                 case 3:
-                    butterfly_obj.transform.position = new Vector3(Random.Range(-15f, 15f), -9.5f, 0);
+                    butterfly_obj.transform.position = new Vector3(_camera.position.x + Random.Range(-15f, 15f), -9.5f, 0);
                     break;
                 default:
                     break;
