@@ -345,7 +345,7 @@ namespace Tests
             events.InvokeEvent(2);
             Assert.Equal(("Fly", 0f, 0f, true), (owl.skeletonAnimation.AnimationName, glow.Sprite.color.a, cloud.transform.localPosition.y, puzzle.gameObject.activeSelf));
             Host.Run(1.6f);
-            Assert.InRange(lift.transform.localPosition.y, 2.99f, 3);
+            Assert.Equal(3f, lift.transform.localPosition.y);
             Assert.InRange(mill.transform.eulerAngles.z, 90, 92);
             Assert.Equal((new Vector3(2, 0, 0), new Vector3(1, 1, 0), Vector3.one), (door.transform.localPosition, zoom.transform.localPosition, zoom.transform.localScale));
             Assert.Equal(("Idle", 1f, true, 1f), (owl.skeletonAnimation.AnimationName, owl.skeletonAnimation.skeleton.Slots[0].A, animator.animator.GetBool("Open"), glow.Sprite.color.a));

@@ -132,10 +132,9 @@ namespace Gameplay.Animation
                 }
             }
 
-            // Duration must be above zero here.
-            _time += Time.deltaTime / Duration;
-
-            if (_time > 1f)
+            // The frame that applied time 1 completes; a step that would pass 1 stops at 1, so the
+            // end value is always applied.
+            if (_time >= 1f)
             {
                 _isAnimating = false;
                 OnCompleteAction?.Invoke();
@@ -144,6 +143,11 @@ namespace Gameplay.Animation
                 {
                     FlipTranslatePosition();
                 }
+            }
+            else
+            {
+                // Duration must be above zero here.
+                _time = Mathf.Clamp01(_time + Time.deltaTime / Duration);
             }
         }
 
