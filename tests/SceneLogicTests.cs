@@ -262,15 +262,17 @@ namespace Tests
         public void DialogueAdvancesOnClicks()
         {
             Chapter();
-            Texts((500, "Who is there?"), (501, "Only me."));
+            Texts((500, "Who is there?"), (501, "Only me."), (502, "Sleep well."));
             var anna = GameScenes.Make<Text>("AnnaSpeech");
             var owl = GameScenes.Make<Text>("OwlSpeech");
+            var bubble = GameScenes.Make<Image>("Bubble");
             var dialog = Add<DialogController>("Dialog", d =>
             {
                 d.dialogs = new[]
                 {
-                    new DialogController.DialogText { speechId = 500, speechPlace = anna, textBg = GameScenes.Make<Image>("AnnaBg") },
-                    new DialogController.DialogText { speechId = 501, speechPlace = owl }
+                    new DialogController.DialogText { speechId = 500, speechPlace = anna, textBg = bubble },
+                    new DialogController.DialogText { speechId = 501, speechPlace = owl, textBg = bubble },
+                    new DialogController.DialogText { speechId = 502, speechPlace = GameScenes.Make<Text>("OwlSpeech") }
                 };
                 (d.onCompleteEvent, d.block, d.mainBlock, d.bable) = (Log("done"), new GameObject("Block"), new GameObject("MainBlock"), new GameObject("Bable"));
                 (d.dialogCamera, d.dark) = (GameScenes.Make<Camera>("DialogCamera"), GameScenes.Make<Image>("Dark"));
@@ -285,7 +287,11 @@ namespace Tests
             Host.Run(1.5f);
             ClickAt(corner);
             Host.Run(0.3f);
-            Assert.Equal(("Only me.", 0f, 1f), (owl.text, anna.color.a, owl.color.a));
+            Assert.Equal(("Only me.", 0f, 1f, 1f), (owl.text, anna.color.a, owl.color.a, bubble.color.a));
+            Host.Run(1.5f);
+            ClickAt(corner);
+            Host.Run(0.3f);
+            Assert.Equal(("Sleep well.", 0f), (dialog.dialogs[2].speechPlace.text, bubble.color.a));
             Host.Run(1.5f);
             ClickAt(corner);
             Host.Run(0.6f);

@@ -113,7 +113,7 @@ namespace Gameplay.GameText
                 // When both lines use the same Text object, the old line is hidden instantly
                 // rather than faded, because the code below refills that Text and fades it in. The
                 // background is left visible in this case.
-                if (dialogs[_dialogIndex - 1].speechPlace.name == dialogs[_dialogIndex].speechPlace.name)
+                if (dialogs[_dialogIndex - 1].speechPlace == dialogs[_dialogIndex].speechPlace)
                 {
                     var c = dialogs[_dialogIndex - 1].speechPlace.color;
                     dialogs[_dialogIndex - 1].speechPlace.color = new Color(c.r, c.g, c.b, 0f);
@@ -122,7 +122,8 @@ namespace Gameplay.GameText
                 {
                     StartCoroutine(
                         Utils.FadeFromTo(1, 0f, dialogs[_dialogIndex - 1].speechPlace, 0.25f, 0, null));
-                    if (dialogs[_dialogIndex - 1].textBg != null)
+                    if (dialogs[_dialogIndex - 1].textBg != null &&
+                        dialogs[_dialogIndex - 1].textBg != dialogs[_dialogIndex].textBg)
                     {
                         StartCoroutine(Utils.FadeFromTo(1, 0f, dialogs[_dialogIndex - 1].textBg, 0.25f, 0, null));
                     }
