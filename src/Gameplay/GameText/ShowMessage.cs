@@ -210,7 +210,7 @@ namespace Gameplay.GameText
 
         public void PlayUIButtonSound(bool press)
         {
-            GameManager.PlayUISound(press ? UISound.ButtonHighlight : UISound.ButtonPress);
+            GameManager.PlayUISound(press ? UISound.ButtonPress : UISound.ButtonHighlight);
         }
 
         public void UnlockAchievement(int index)
