@@ -45,10 +45,12 @@ namespace Gameplay.Logic
         }
 
         /// <summary>
-        /// Removing this component after activation keeps it from activating twice.
+        /// Removing this component after activation keeps it from activating twice. The listener
+        /// goes first, since the item is saved only after the event, and OnDisable then skips it.
         /// </summary>
         private void ActivateItem()
         {
+            EventManager.StopListening(_saveKey, ActivateItem);
             GetComponent<GetItem>().IsReadyToTake = true;
             Destroy(this);
         }
