@@ -68,6 +68,7 @@ namespace Gameplay.Animation
                     {
                         Destroy(puzzleData.Position.gameObject);
                         _puzzleDataList.Remove(puzzleData);
+                        i--;
                     }
                     else
                     {
