@@ -88,10 +88,12 @@ namespace Gameplay.Animation
                 if (objectToRoot != null && root != null)
                 {
                     // objectToRoot follows root for the length of the animation, then is detached
-                    // to the scene root.
+                    // to the scene root; a new play replaces the pending detach.
                     objectToRoot.SetParent(root);
                     var duration = skeletonAnimation.AnimationState.GetCurrent(0).Animation.Duration;
-                    StartCoroutine(Utils.DelayedAction(duration, () =>
+                    if (_coroutine != null)
+                        StopCoroutine(_coroutine);
+                    _coroutine = StartCoroutine(Utils.DelayedAction(duration, () =>
                     {
                         objectToRoot.SetParent(null);
                     }));
