@@ -14,10 +14,11 @@ namespace Gameplay.Animation
         private float _time = 0;
 
         /// <summary>
-        /// Calling Execute while a run is active resets the shared _time under both coroutines.
+        /// Calling Execute while a run is active stops that run and starts over.
         /// </summary>
         public void Execute(bool isScaleIn = true)
         {
+            StopAllCoroutines();
             _time = 0;
             if (isScaleIn)
             {
