@@ -174,7 +174,7 @@ namespace Gameplay.Animation
             _time = instancyFlag ? 1 : 0;
             _instancyFlag = instancyFlag;
             
-            if (RotateBy)
+            if (RotateBy || Rotate)
             {
                 // Rounded to whole degrees so repeated relative turns do not drift.
                 _startRotation = Mathf.Round(transform.localRotation.eulerAngles.z); 
