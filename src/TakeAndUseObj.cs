@@ -71,12 +71,12 @@ public class TakeAndUseObj : MonoBehaviour
 
         // Only a clone sprite follows the cursor when ShownSprite is set; otherwise the object
         // itself follows.
-        var v = (Vector2)_camera.ScreenToWorldPoint( Input.mousePosition );
+        var cursorPoint = (Vector2)_camera.ScreenToWorldPoint( Input.mousePosition );
         if( ShownSprite != null ) {
-            ShownSprite.gameObject.transform.position = v + SpriteOffset;
+            ShownSprite.gameObject.transform.position = cursorPoint + SpriteOffset;
         }
         else {
-            SpriteToHide.transform.position = v + SpriteOffset;
+            SpriteToHide.transform.position = cursorPoint + SpriteOffset;
         }
     }
 

@@ -13,11 +13,11 @@ public class WatchTheCursorTale : MonoBehaviour {
     }
 
     void Update () {
-        var v = (Vector2)GameManager.Inventory.GetComponent<Camera>().ScreenToWorldPoint( Input.mousePosition );
+        var cursorPoint = (Vector2)GameManager.Inventory.GetComponent<Camera>().ScreenToWorldPoint( Input.mousePosition );
 
         // Cursor x is mirrored before normalising, so the object leans the opposite way
         // horizontally.
-        Vector3 norm = Vector2.Lerp( _startPosition, new Vector2(-v.x, v.y).normalized, 0.13f );
+        Vector3 norm = Vector2.Lerp( _startPosition, new Vector2(-cursorPoint.x, cursorPoint.y).normalized, 0.13f );
 
         transform.localPosition = new Vector3 (norm.y, norm.x, _startPosition.z);
     }
