@@ -773,8 +773,8 @@ public static class Utils
         }
 
         // The final pass applies the exact target alpha with the same per-type rules.
-        if (obj is SpriteRenderer image)
-            image.color = new Color(1, 1, 1, to);
+        if (obj is SpriteRenderer renderer)
+            renderer.color = new Color(1, 1, 1, to);
         else if (obj is TextMesh meshOfText)
         {
             Color c = meshOfText.color;
@@ -1060,9 +1060,9 @@ public static class Utils
     {
         // Quadratic Bezier on each axis. At t 0.5 the weights are 0.25, 0.5 and 0.25, so from
         // (0,0), center (1,2) and to (2,0) give (1,1).
-        var t1 = (1 - t) * (1 - t) * from.x + 2 * t * (1 - t) * center.x + t * t * to.x;
-        var t2 = (1 - t) * (1 - t) * from.y + 2 * t * (1 - t) * center.y + t * t * to.y;
-        return new Vector2(t1, t2);
+        var x = (1 - t) * (1 - t) * from.x + 2 * t * (1 - t) * center.x + t * t * to.x;
+        var y = (1 - t) * (1 - t) * from.y + 2 * t * (1 - t) * center.y + t * t * to.y;
+        return new Vector2(x, y);
     }
 
     /// <summary>
