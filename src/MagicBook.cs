@@ -80,14 +80,14 @@ public class MagicBook : MonoBehaviour
 
 		// With exactly two circles the slots shift by one: three circles use PositionList[0], [1]
 		// and [2], two use [1] and [2], and one uses [0], matching RelocateCircles.
-		int sum = _magicCirclesList.Count == 2 ? 1 : 0;
+		int slotOffset = _magicCirclesList.Count == 2 ? 1 : 0;
 
 		for (int i = 0; i < _magicCirclesList.Count; i++)
 		{
 			// Each later circle advances more slowly, with factors 2, 1.5 and 1 for i = 0, 1 and
 			// 2. So on the frame _time first reaches 1, the third circle's argument has just
 			// reached 1 and the first circle's has reached 2.
-			Utils.SubAnimation(_magicCirclesList[i], Position0.position, PositionList[i + sum].position,
+			Utils.SubAnimation(_magicCirclesList[i], Position0.position, PositionList[i + slotOffset].position,
 				_time * (Speed - i * 0.5f), true, _isOpen, true
 			);
 		}
