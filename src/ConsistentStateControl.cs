@@ -14,13 +14,13 @@ public class ConsistentStateControl : MonoBehaviour {
     /// </summary>
     void Awake()
     {
-        var m_scene = SceneManager.GetActiveScene().name;
+        var key = SceneManager.GetActiveScene().name;
         var parents = GetComponentsInParent<Transform>();
         foreach( var item in parents ) {
-            m_scene += item.name;
+            key += item.name;
         }
 
-        _saveKey = m_scene.GetHashCode();
+        _saveKey = key.GetHashCode();
     }
 
 	void Start () {
