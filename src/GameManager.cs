@@ -100,9 +100,9 @@ private void Awake()
         _messageBox.transform.SetParent(transform);
         Inventory = inventory;
 
-        SceneManager.sceneLoaded += (arg0, mode) =>
+        SceneManager.sceneLoaded += (scene, mode) =>
         {
-            var buildIndex = arg0.buildIndex;
+            var buildIndex = scene.buildIndex;
             if (buildIndex >= 2 && buildIndex <= 6)
             {
                 var taskManager = FindObjectOfType<TaskManager>();
