@@ -100,7 +100,6 @@ public class Butterfly : MonoBehaviour
         Vector2 direction = targetPosition - startingPosition;
         // Example: heading straight right gives atan2 of 0, minus 90 for DOWN, so a rotation of
         // -90 degrees.
-        Quaternion desiredRotation = Quaternion.AngleAxis(Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg - (int)facing, Vector3.forward);
-        return desiredRotation;
+        return Quaternion.AngleAxis(Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg - (int)facing, Vector3.forward);
     }
 }
