@@ -43,8 +43,7 @@ public class TestMenuLight : MonoBehaviour
 
 		if (_loopFlag)
 		{
-			float intens = Mathf.Cos(_time / LoopDuration * 2 * Mathf.PI) * 2.5f + 5f;
-			_light.intensity = intens;
+			_light.intensity = Mathf.Cos(_time / LoopDuration * 2 * Mathf.PI) * 2.5f + 5f;
 		}
 		else
 		{
