@@ -312,7 +312,7 @@ namespace Gameplay.Hint
             
             while (locToCheckQueue.Count != 0)
             {
-                (HintInfo currHintInfo, var v1) = locToCheckQueue.Dequeue();
+                (HintInfo currHintInfo, var firstExitPosition) = locToCheckQueue.Dequeue();
                 
                 foreach (var transition in currHintInfo.transitions)
                 {
@@ -324,13 +324,13 @@ namespace Gameplay.Hint
                     if (locChecked.Contains(newHintInfo)) continue;
                     locChecked.Add(newHintInfo);
                     
-                    if (v1 == Vector2.zero)
+                    if (firstExitPosition == Vector2.zero)
                     {
                         locToCheckQueue.Enqueue((newHintInfo, transition.position));
                     }
                     else
                     {
-                        locToCheckQueue.Enqueue((newHintInfo, v1));
+                        locToCheckQueue.Enqueue((newHintInfo, firstExitPosition));
                     }
                     
                     // Passes currLocFlag false so hints in other locations do not raise HintDone
@@ -338,13 +338,13 @@ namespace Gameplay.Hint
                     FindHintObject(newHintInfo, false);
                     if (_fxPositionList[0] != Vector2.zero)
                     {
-                        if (v1 == Vector2.zero)
+                        if (firstExitPosition == Vector2.zero)
                         {
                             _fxPositionList[0] = transition.position;
                         }
                         else
                         {
-                            _fxPositionList[0] = v1;
+                            _fxPositionList[0] = firstExitPosition;
                         }
                         
                         return;
@@ -358,13 +358,13 @@ namespace Gameplay.Hint
                             FindHintObject(newHintInfo, false, sub.SubscreenPrefab.name);
                             if (_fxPositionList[0] != Vector2.zero)
                             {
-                                if (v1 == Vector2.zero)
+                                if (firstExitPosition == Vector2.zero)
                                 {
                                     _fxPositionList[0] = transition.position;
                                 }
                                 else
                                 {
-                                    _fxPositionList[0] = v1;
+                                    _fxPositionList[0] = firstExitPosition;
                                 }
                                 
                                 return;
