@@ -271,19 +271,19 @@ namespace Gameplay.Hint
             }
             
             var count = 0;
-            var queueInd = 0;
+            var transitionInd = 0;
             for (var i = 0; i < hintInfo.transitions.Length; ++i)
             {
                 if (!hintInfo.transitions[i].GetComponent<BoxCollider2D>().enabled) continue;
                 ++count;
-                queueInd = i;
+                transitionInd = i;
             }
 
             // With exactly one enabled exit it is marked directly, without searching further
             // locations.
             if (count == 1)
             {
-                _fxPositionList[0] = hintInfo.transitions[queueInd].position;
+                _fxPositionList[0] = hintInfo.transitions[transitionInd].position;
                 PlayVfx();
             }
             else
