@@ -13,15 +13,15 @@ namespace Gameplay.UI
         private Sprite inactiveImage;
 
         /// <summary>
-        /// sprite1 is the unlocked image and is shown until Activate is called.
+        /// activeSprite is the unlocked image and is shown until Activate is called.
         /// </summary>
-        public void Init(Sprite sprite1, Sprite sprite2, short titleId, short descriptionId)
+        public void Init(Sprite activeSprite, Sprite inactiveSprite, short titleId, short descriptionId)
         {
-            image.sprite = sprite1;
+            image.sprite = activeSprite;
             setTitleText.stringId = titleId;
             setDescriptionText.stringId = descriptionId;
-            activeImage = sprite1;
-            inactiveImage = sprite2;
+            activeImage = activeSprite;
+            inactiveImage = inactiveSprite;
         }
 
         public void Activate(bool flag)
