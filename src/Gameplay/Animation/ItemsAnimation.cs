@@ -47,7 +47,7 @@ namespace Gameplay.Animation
                 _itemOnClickFx.transform.SetParent(transform);
             }
         
-            _flyTime = 1;
+            _flyTime = Utils.TimeToItemFly;
         }
 
         private void Update()

@@ -450,7 +450,7 @@ namespace Gameplay.Inventory
         {
             // Matches the one-second flight started by StartMovement before the count is
             // increased.
-            yield return new WaitForSeconds(1);
+            yield return new WaitForSeconds(Utils.TimeToItemFly);
             item.GetComponent<Item>().IncreaseValue();
         }
     }
