@@ -135,14 +135,14 @@ namespace Gameplay.Games {
     /// colliders turned off.
     /// </summary>
     private void InitPillar(Transform[] rings) {
-      bool f = false;
+      bool topRingFound = false;
       for (int i = 0; i < rings.Length; i++) {
-        if (f) {
+        if (topRingFound) {
           rings[i].GetComponent<BoxCollider2D>().enabled = false;
         }
         else if (rings[i].gameObject.activeSelf) {
           rings[i].GetComponent<BoxCollider2D>().enabled = true;
-          f = true;
+          topRingFound = true;
         }
       }
     }
@@ -155,14 +155,14 @@ namespace Gameplay.Games {
     }
 
     public void CheckWin() {
-      int o = 0;
+      int matchedYarns = 0;
       for (int i = 0; i < Yarns.Length; i++) {
         // A yarn matches when both ends equal the final pair's names in either order.
         if (Yarns[i].StartPosition.name.Equals(YarnsFinal[i].StartPosition.name)
             || Yarns[i].StartPosition.name.Equals(YarnsFinal[i].EndPosition.name)) {
           if (Yarns[i].EndPosition.name.Equals(YarnsFinal[i].StartPosition.name)
               || Yarns[i].EndPosition.name.Equals(YarnsFinal[i].EndPosition.name)) {
-            o++;
+            matchedYarns++;
             foreach (var yarnRenderer in Yarns[i].GetComponentsInChildren<SpriteRenderer>()) {
               yarnRenderer.color = Color.white;
             }
@@ -177,7 +177,7 @@ namespace Gameplay.Games {
       }
 
       // If there are no yarns, this counts as a win.
-      if (o >= Yarns.Length) {
+      if (matchedYarns >= Yarns.Length) {
         Win();
       }
     }
