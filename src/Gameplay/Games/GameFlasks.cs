@@ -120,7 +120,7 @@ namespace Gameplay.Games {
     /// Shifts the row one slot right and puts the last flask into slot 0.
     /// </summary>
     private void Move(int rowNo, Transform[] transforms) {
-      Transform buff = transforms.Last();
+      Transform lastFlask = transforms.Last();
       for (int i = transforms.Length - 2; i >= 0; i--) {
         transforms[i + 1] = transforms[i];
       }
@@ -130,11 +130,11 @@ namespace Gameplay.Games {
       // writes rows 2 and 3; row 2 writes rows 0 and 1.
       if (rowNo > ObjectRow.Length * 0.5f) {
         for (int j = Mathf.FloorToInt(ObjectRow.Length * 0.5f); j < ObjectRow.Length; j++) {
-          ObjectRow[j].Transform[0] = buff;
+          ObjectRow[j].Transform[0] = lastFlask;
         }
       } else {
         for (int j = 0; j < ObjectRow.Length * 0.5; j++) {
-          ObjectRow[j].Transform[0] = buff;
+          ObjectRow[j].Transform[0] = lastFlask;
         }
       }
     }
