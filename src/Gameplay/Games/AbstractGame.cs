@@ -18,8 +18,8 @@ public abstract class AbstractGame : MonoBehaviour
     public ChapterOneSound winSound;
     public ushort winSoundId;
 
-    private UnityAction _myListener1;
-    private UnityAction _myListener2;
+    private UnityAction _resetListener;
+    private UnityAction _skipListener;
     private string _description;
     private static GameObject _resetButton;
     private static GameObject _skipButton;
@@ -52,8 +52,8 @@ public abstract class AbstractGame : MonoBehaviour
         }
 
         _description = GameSettings.Localization.DataManager.GetTranslate(DescriptionId);
-        _myListener1 = Reset;
-        _myListener2 = Skip;
+        _resetListener = Reset;
+        _skipListener = Skip;
 	}
 
     public abstract void Reset();
@@ -79,8 +79,8 @@ public abstract class AbstractGame : MonoBehaviour
         if (IsActive)
         {
             EventManager.TriggerEvent(MyEventType.MiniGameActive.ToString());
-            EventManager.StartListening(MyEventType.MiniGameReset.ToString(), _myListener1);
-            EventManager.StartListening(MyEventType.MiniGameSkip.ToString(), _myListener2);
+            EventManager.StartListening(MyEventType.MiniGameReset.ToString(), _resetListener);
+            EventManager.StartListening(MyEventType.MiniGameSkip.ToString(), _skipListener);
             _descriptionObj.GetComponent<TextMesh>().text = _description;
             _descriptionObj.SetActive(true);
             _descriptionObj.GetComponent<Gameplay.Animation.MyAnimation>().PlayAnimation(false);
@@ -120,8 +120,8 @@ public abstract class AbstractGame : MonoBehaviour
         {
             GameManager.Inventory.InventoryPanel.GoingUp();
             EventManager.TriggerEvent(MyEventType.MiniGameInActive.ToString());
-            EventManager.StopListening(MyEventType.MiniGameReset.ToString(), _myListener1);
-            EventManager.StopListening(MyEventType.MiniGameSkip.ToString(), _myListener2);
+            EventManager.StopListening(MyEventType.MiniGameReset.ToString(), _resetListener);
+            EventManager.StopListening(MyEventType.MiniGameSkip.ToString(), _skipListener);
             if (_descriptionObj != null)
             {
                 _descriptionObj.SetActive(false);
@@ -159,8 +159,8 @@ public abstract class AbstractGame : MonoBehaviour
             // This mirrors OnDisable's cleanup for games deactivated while their object stays
             // enabled.
             EventManager.TriggerEvent(MyEventType.MiniGameInActive.ToString());
-            EventManager.StopListening(MyEventType.MiniGameReset.ToString(), _myListener1);
-            EventManager.StopListening(MyEventType.MiniGameSkip.ToString(), _myListener2);
+            EventManager.StopListening(MyEventType.MiniGameReset.ToString(), _resetListener);
+            EventManager.StopListening(MyEventType.MiniGameSkip.ToString(), _skipListener);
 
             _descriptionObj.SetActive(false);
             _descriptionObj.transform.position = _startPosition;
