@@ -178,7 +178,7 @@ namespace Gameplay.Games
 			CheckIsActiveReady();
 		}
 
-		private void ShowGamePieces(bool isFrog = false)
+		private void ShowGamePieces(bool isMosquito = false)
 		{
 			// The arrays are sized for six pieces of one kind. More matching pieces would overflow
 			// them.
@@ -188,7 +188,7 @@ namespace Gameplay.Games
 
 			foreach (var piece in _gObjList)
 			{
-				if (piece.PieceType == isFrog)
+				if (piece.PieceType == isMosquito)
 				{
 					spriteImageList[counter] = piece.pieceImage;
 					spriteShadowList[counter] = piece.shadowImage;
