@@ -275,8 +275,8 @@ namespace Gameplay.Games
 			_winCheckCounter++;
 			// The win check runs only after the last piece of a move lands: three for a hub
 			// segment, four for a ring segment.
-			var i = (ushort) (_complete4 ? 3 : 4);
-			if (_winCheckCounter < i) return;
+			var movedPieces = (ushort) (_complete4 ? 3 : 4);
+			if (_winCheckCounter < movedPieces) return;
 			_winCheckCounter = 0;
 			if (CheckGameElements())
 				Win();
@@ -287,14 +287,14 @@ namespace Gameplay.Games
 		/// </summary>
 		private bool CheckGameElements()
 		{
-			var b = true;
+			var allInPlace = true;
 			for (ushort i = 0; i < gameElementsList.Length; i++)
 			{
 				// A piece is correct only when it sits exactly on its own starting position.
 				// Misplaced pieces fade to grey.
 				if ((Vector2) gameElementsList[i].transform.localPosition != _winPositionsList[i])
 				{
-					b = false;
+					allInPlace = false;
 					StartCoroutine(Utils.FadeFromTo(gameElementsList[i], Color.gray, 0.25f));
 				}
 				else
@@ -303,7 +303,7 @@ namespace Gameplay.Games
 				}
 			}
 
-			return b;
+			return allInPlace;
 		}
 
 		protected override void Win()
