@@ -73,12 +73,12 @@ namespace Gameplay.Games.GamePlanet
 
         private void DisableColliders(bool disableFlag = false)
         {
-            planets.ToList().ForEach(ball => { ball.DisableCollider(disableFlag); });
+            planets.ToList().ForEach(planet => { planet.DisableCollider(disableFlag); });
         }
 
         private void CheckWin()
         {
-            var flags = new[]
+            var rowTypes = new[]
             {
                 new HashSet<int>(),
                 new HashSet<int>(),
@@ -86,7 +86,7 @@ namespace Gameplay.Games.GamePlanet
                 new HashSet<int>()
             };
 
-            var flags2 = new[]
+            var columnTypes = new[]
             {
                 new HashSet<int>(),
                 new HashSet<int>(),
@@ -98,13 +98,13 @@ namespace Gameplay.Games.GamePlanet
             {
                 // Position ids are 1-based, so with id 7 the row is (7-1)/4 = 1 and the column is
                 // (7-1)%4 = 2.
-                flags[(planet.currentPositionId - 1) / 4].Add(planet.type);
-                flags2[(planet.currentPositionId - 1) % 4].Add(planet.type);
+                rowTypes[(planet.currentPositionId - 1) / 4].Add(planet.type);
+                columnTypes[(planet.currentPositionId - 1) % 4].Add(planet.type);
             }
 
             // Four distinct types per set means each of the four rows and four columns contains
             // every kind.
-            if (flags.All(r => r.Count == 4) && flags2.All(c => c.Count == 4))
+            if (rowTypes.All(r => r.Count == 4) && columnTypes.All(c => c.Count == 4))
             {
                 Win();
             }
