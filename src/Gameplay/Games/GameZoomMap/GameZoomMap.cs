@@ -45,12 +45,12 @@ namespace Gameplay.Games.GameZoomMap
                 {
                     // Holds the clicked circle's id so both ids can be exchanged after the
                     // transforms start moving.
-                    int tempPreviousCircleCurrentId = circle.currentPositionId;
+                    int clickedCircleId = circle.currentPositionId;
 
                     SwapCircles(circle.transform, previousCircle.transform);
 
                     circle.currentPositionId = previousCircle.currentPositionId;
-                    previousCircle.currentPositionId = tempPreviousCircleCurrentId;
+                    previousCircle.currentPositionId = clickedCircleId;
 
                     circle.Raise();
                     previousCircle.Raise();
@@ -151,7 +151,7 @@ namespace Gameplay.Games.GameZoomMap
 
         void DisableColliders(bool disableFlag = false)
         {
-            circles.ToList().ForEach(ball => ball.DisableCollider(disableFlag));
+            circles.ToList().ForEach(circle => circle.DisableCollider(disableFlag));
         }
 
 
