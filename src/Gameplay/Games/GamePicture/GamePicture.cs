@@ -57,7 +57,7 @@ namespace Gameplay.Games.GamePicture
         /// </summary>
         private void Rotate(int id, bool useAnim)
         {
-            var flags = new Dictionary<int, int>();
+            var replacements = new Dictionary<int, int>();
             // Saved before the loop overwrites the first fragment's position.
             var tempCoords = fragments[zones[id].fragments[0]].transform.localPosition;
             var tempPosId = fragments[zones[id].fragments[0]].currentPositionId;
@@ -84,7 +84,7 @@ namespace Gameplay.Games.GamePicture
                 fragments[fragment1].currentPositionId = fragments[fragment2].currentPositionId;
                 // Records which fragment now occupies each moved slot so other zones sharing it
                 // can be updated.
-                flags[fragment2] = fragment1;
+                replacements[fragment2] = fragment1;
             }
 
             if (useAnim)
@@ -101,7 +101,7 @@ namespace Gameplay.Games.GamePicture
             }
 
             fragments[zones[id].fragments[zones[id].fragments.Length - 1]].currentPositionId = tempPosId;
-            flags[zones[id].fragments[0]] = zones[id].fragments[zones[id].fragments.Length - 1];
+            replacements[zones[id].fragments[0]] = zones[id].fragments[zones[id].fragments.Length - 1];
 
             // Zones overlap, so every zone's slot list is remapped to the fragment now sitting
             // there.
@@ -109,9 +109,9 @@ namespace Gameplay.Games.GamePicture
             {
                 for (int j = 0; j < area.fragments.Length; ++j)
                 {
-                    if (flags.ContainsKey(area.fragments[j]))
+                    if (replacements.ContainsKey(area.fragments[j]))
                     {
-                        area.fragments[j] = flags[area.fragments[j]];
+                        area.fragments[j] = replacements[area.fragments[j]];
                     }
                 }
             }
