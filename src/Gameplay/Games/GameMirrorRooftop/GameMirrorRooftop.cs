@@ -273,8 +273,7 @@ namespace Gameplay.Games.GameMirrorRooftop
             
             if (board[posX, posY] == 0)
             {
-                var yep = selectedPartition;
-                if (yep.x != -1 || yep.y != -1 || yep.state != -1)
+                if (selectedPartition.x != -1 || selectedPartition.y != -1 || selectedPartition.state != -1)
                 {
                     GameManager.PlaySound(ChapterOneSound.УстановкаЭлементаМИЗеркало);
                     partitions.Where(partition => partition.posX == selectedPartition.x && partition.posY == selectedPartition.y).ToList()
