@@ -50,12 +50,12 @@ namespace Gameplay.Games.GameMirrorRooftop
         }
 
         /// <summary>
-        /// id true shows the first glow and false the second; a null image leaves the renderer
+        /// isFirst true shows the first glow and false the second; a null image leaves the renderer
         /// enabled but empty.
         /// </summary>
-        public void SetCollisionSprite(bool id, Sprite image)
+        public void SetCollisionSprite(bool isFirst, Sprite image)
         {
-            if (id)
+            if (isFirst)
             {
                 firstCollisionSprite.enabled = true;
                 firstCollisionSprite.sprite = image;
