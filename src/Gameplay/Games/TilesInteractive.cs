@@ -64,8 +64,7 @@ namespace Gameplay.Games
             tiles.ToList().ForEach(tile =>
             {
                 var tilePosition = tile.transform.localPosition;
-                var tilePos = tilePosition;
-                StartCoroutine(Utils.MoveFromTo(tilePosition, new Vector3(tilePos.x, tilePos.y + tilesHeight * 3, tilePos.z), tile.transform, 1.5f));
+                StartCoroutine(Utils.MoveFromTo(tilePosition, new Vector3(tilePosition.x, tilePosition.y + tilesHeight * 3, tilePosition.z), tile.transform, 1.5f));
             });
             GameManager.PlaySound(ChapterOneSound.ПоднятиеВсехПлиток);
 
