@@ -159,7 +159,7 @@ namespace Gameplay.Games
             Vector2 position = gObj.transform.localPosition;
             // Start value acts as a ceiling. If every node is occupied, index stays -1 and the
             // distance stays 1000000, so the piece takes the far branch.
-            float defaultDistance = 1000000;
+            float minDistance = 1000000;
             int index = -1;
 
             for (int i = 0; i < _nodeList.Length; i++)
@@ -167,9 +167,9 @@ namespace Gameplay.Games
                 if (!_occupiedNodeList[i])
                 {
                     float distance = (_nodeList[i] - position).sqrMagnitude;
-                    if (defaultDistance >= distance)
+                    if (minDistance >= distance)
                     {
-                        defaultDistance = distance;
+                        minDistance = distance;
                         index = i;
                     }
                 }
@@ -177,11 +177,11 @@ namespace Gameplay.Games
 
             // Between 100 and about 141 units from the nearest free node, the piece returns to
             // where it was picked up.
-            if (defaultDistance is > 10000 and <= 20000)
+            if (minDistance is > 10000 and <= 20000)
             {
                 gObj.RestoreStartPosition();
             }
-            else if (defaultDistance > 20000)
+            else if (minDistance > 20000)
             {
                 // Farther than about 141 units, the drop spot becomes the piece's new resting
                 // position off the board.
