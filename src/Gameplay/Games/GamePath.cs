@@ -404,7 +404,7 @@ namespace Gameplay.Games {
         /// </summary>
         private void CheckWin() {
             ushort correctPathCounter = 0;
-            var temp = new HashSet<string>();
+            var completedPaths = new HashSet<string>();
 
             foreach (var pair in specialElementsPairs) {
                 var er = pair.endElementRow;
@@ -438,7 +438,7 @@ namespace Gameplay.Games {
                     if (!frozenPaths.Contains(nameOfTargetElement))
                         GameManager.PlaySound(ChapterOneSound.ЗаморозкаПравильногоПути);
                     
-                    temp.Add(nameOfTargetElement);
+                    completedPaths.Add(nameOfTargetElement);
                 }
                 else {
                     _elementsSprites[er - 1, ec - 1].color = Color.gray;
@@ -459,7 +459,7 @@ namespace Gameplay.Games {
 
             // Swapping in the new set drops paths that were broken since the last check, so they
             // sound again when completed.
-            frozenPaths = temp;
+            frozenPaths = completedPaths;
         }
 
         protected override void Win() {
