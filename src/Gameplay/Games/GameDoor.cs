@@ -267,8 +267,8 @@ namespace Gameplay.Games
 			var gameComplete = true;
 			foreach (var piece in _gObjList)
 			{
-				// Solved when every frog (PieceType true) sits on node 11 or higher and every
-				// mosquito on node 5 or lower, meaning the two groups have swapped sides.
+				// Solved when every mosquito (PieceType true) sits on node 11 or higher and every
+				// frog on node 5 or lower, meaning the two groups have swapped sides.
 				if (piece.PieceType && piece.CurrentNodeIndex < 11) 
 				{
 					gameComplete = false;
