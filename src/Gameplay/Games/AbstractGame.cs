@@ -192,11 +192,7 @@ public abstract class AbstractGame : MonoBehaviour
             return;
         }        
 
-        if (_resetButton)
-        {
-            _resetButton.SetActive(false);
-            _skipButton.SetActive(false);
-        }
+        DisableResetButton();
         // The sum is a sound enum offset by winSoundId. A zero total means no story sound is
         // configured.
         if (winSound + winSoundId != 0)
