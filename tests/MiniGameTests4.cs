@@ -306,11 +306,7 @@ namespace Tests
         [Fact]
         public void AGameWonOnAChapterWithoutResetButtonIsSaved()
         {
-            Managers();
-            GameScenes.Camera();
-            GameManager.CurrentPlayerName = "Tester";
-            Directory.CreateDirectory(GameManager.SaveDataPath);
-            Resources.Register("MessageBox4MG", Host.NewPrefab("MessageBox4MG", typeof(TextMesh), typeof(MyAnimation)));
+            MiniGameChapter();
             var root = new GameObject("Hatch");
             root.SetActive(false);
             var game = root.AddComponent<GameHatch>();

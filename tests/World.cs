@@ -53,12 +53,18 @@ namespace Tests
         /// </summary>
         protected (ButtonTrigger reset, ButtonTrigger skip) MiniGameStage(Vector3 resetAt, Vector3 skipAt)
         {
+            MiniGameChapter();
+            return (Trigger("Reset", resetAt, MyEventType.MiniGameReset), Trigger("Skip", skipAt, MyEventType.MiniGameSkip));
+        }
+
+        /// <summary>The same chapter without the Reset and Skip buttons.</summary>
+        protected void MiniGameChapter()
+        {
             Managers();
             GameScenes.Camera();
             GameManager.CurrentPlayerName = "Tester";
             Directory.CreateDirectory(GameManager.SaveDataPath);
             Resources.Register("MessageBox4MG", Host.NewPrefab("MessageBox4MG", typeof(TextMesh), typeof(MyAnimation)));
-            return (Trigger("Reset", resetAt, MyEventType.MiniGameReset), Trigger("Skip", skipAt, MyEventType.MiniGameSkip));
         }
 
         private static ButtonTrigger Trigger(string tag, Vector3 at, MyEventType type)
